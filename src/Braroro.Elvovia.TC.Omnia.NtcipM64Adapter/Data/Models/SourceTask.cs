@@ -1,0 +1,8 @@
+namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Data.Models
+{
+    public enum SourceTask
+    {
+        TaskConfigurator,
+        TaskCommand
+    }
+}

@@ -1,0 +1,15 @@
+using Lextm.SharpSnmpLib.Pipeline;
+using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp;
+using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.AbstractSnmpObjects;
+
+namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.SnmpModels
+{
+    public class ImageData
+    {
+        public int ImageZoneNumber { get; set; }
+        public int ImageType { get; set; }
+        public int ImageOverlayType { get; set; }
+        public int ImageFormat { get; set; }
+        public int ImageQuality { get; set; }
+    }
+}

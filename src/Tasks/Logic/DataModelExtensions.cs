@@ -1,0 +1,118 @@
+using Braroro.Elvovia.TC.Libs.Abstractions.Extensions;
+using Braroro.Elvovia.TC.Libs.DataModels;
+using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Data.Models;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks.Loggic
+{
+    static class DataModelExtensions
+    {
+        public static MeasurementCollection ToMeasurements(this IEnumerable<MeasurementDb> mesurementDbList)
+        {
+            MeasurementCollection mc = new MeasurementCollection
+            {
+                Items = new List<Measurement>()
+            };
+            
+            foreach (var mesurementDb in mesurementDbList)
+            {
+                Measurement measurement = new Measurement()
+                {
+                    AssociatedAsset = mesurementDb.AssociatedAsset,
+                    MeasurementTime = mesurementDb.MeasurementTime,
+                    Type = mesurementDb.MeasurementType,
+                    Classifications = new List<MeasurementClassificationData>()
+                };
+
+                foreach (var measurementCollectionDb in mesurementDb.MeasurementClassificationsData)
+                {
+                    measurement.Classifications.Add(new MeasurementClassificationData()
+                    {
+                        UId = measurementCollectionDb.Uid,
+                        Samples = new List<Sample>()
+                    });
+
+                    foreach (var sample in measurementCollectionDb.Samples)
+                    {
+                        measurement.Classifications.Where(measureClass => measureClass.UId == measurementCollectionDb.Uid).First().Samples.Add(new Sample()
+                        {
+                            Accuracy = sample.Accuracy,
+                            SampleTime = sample.SampleTime,
+                            Type = new SampleTypeInfo()
+                            {
+                                Type = sample.SampleType,
+                                Unit = sample.SampleUnitType,
+                            },
+                            Value = sample.Value,
+                            Period = sample.Period
+                        });
+                    }
+                }
+
+                mc.Items.Add(measurement);
+            }
+
+            return mc;
+        }
+
+        public static MeasurementDb[] ToMeasurementDb(this IEnumerable<Measurement> measurements)
+        {
+            List<MeasurementDb> mesurementDbList = new List<MeasurementDb>();
+            foreach (var measurement in measurements)
+            {
+                MeasurementDb mesurementDb = new MeasurementDb()
+                {
+                    AssociatedAsset = measurement.AssociatedAsset,
+                    MeasurementTime = measurement.MeasurementTime,
+                    MeasurementClassificationsData = new List<MeasurementClassificationDataDb>()
+                };
+
+                foreach (var classifiedMeasurement in measurement.Classifications)
+                {
+                    mesurementDb.MeasurementClassificationsData.Add(new MeasurementClassificationDataDb()
+                    {
+                        Uid = classifiedMeasurement.UId,
+                        Samples = new List<SampleDb>()
+                    });
+
+                    foreach (var sample in classifiedMeasurement.Samples)
+                    {
+                        mesurementDb.MeasurementClassificationsData.
+                            Where(measureClass => measureClass.Uid == classifiedMeasurement.UId).First().Samples.Add(new SampleDb()
+                            {
+                                SampleTime = sample.SampleTime,
+                                Accuracy = sample.Accuracy.GetValueOrDefault(),
+                                Value = BitConverterExtensions.GetBytes(sample.Value),
+                                SampleType = sample.Type.Type,
+                                SampleUnitType = sample.Type.Unit,
+                                Period = sample.Period
+                            }); 
+                    }
+                }
+                mesurementDbList.Add(mesurementDb);
+            }
+            return mesurementDbList.ToArray();
+        }
+
+        public static DateTime UnixSecondsToDateTime(int timestamp, bool local = false)
+        {
+            var dateTimeOffset = DateTimeOffset.FromUnixTimeSeconds(timestamp);
+          
+
+            return local ? dateTimeOffset.LocalDateTime : dateTimeOffset.UtcDateTime;
+        }
+
+        public static DateTime UnixMillisecondsToDateTime(int timestamp, bool local = false)
+        {
+            var dateTimeOffset = DateTimeOffset.FromUnixTimeMilliseconds(timestamp);
+
+
+            return local ? dateTimeOffset.LocalDateTime : dateTimeOffset.UtcDateTime;
+        }
+
+        public static DateTime ToUniversal(this DateTime sampleTime) =>
+            DateTime.SpecifyKind(new DateTime(sampleTime.Year, sampleTime.Month, sampleTime.Day, sampleTime.Hour, sampleTime.Minute, sampleTime.Second, DateTimeKind.Local) - TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now), DateTimeKind.Utc);
+    }
+}
