@@ -1,6 +1,5 @@
 using System.Runtime.CompilerServices;
 using Braroro.Elvovia.Libs.DependencyInjection;
-using Braroro.Elvovia.TC.Libs.Abstractions.Config;
 using Braroro.Elvovia.TC.Libs.Abstractions.Lextm.SharpSnmpLib.SnmpClient;
 using Braroro.Elvovia.TC.Libs.Abstractions.ServiceHosting;
 using Braroro.Elvovia.TC.Libs.DataModels;
@@ -43,7 +42,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter
 			RegisterType<IRepository<AlarmDb>, AlarmStatusRepository>();
 			RegisterType<IRepository<CurrentAlarmDb>, CurrentAlarmStatusRepository>();
 			RegisterType<IRepository<DiagnosticStatusDb>, DiagnosticStatusRepository>();
-			RegisterType<IRepository<MeasurementClassificationDb>, MeasurementClassificationDbRepository>();
+			RegisterType<IRepository<MeasurementClassificationDataDb>, MeasurementClassificationDbRepository>();
 			RegisterService<DiagnosticTask>();
 			RegisterService<AlarmTask>();
 			RegisterService<CollectDataFromTssTask>();

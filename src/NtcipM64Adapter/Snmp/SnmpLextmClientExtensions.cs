@@ -906,7 +906,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp
 
                 if (response != null && response.TryGetValue(ExternalArmingInputs, out var result))
                 {
-                    if (result is byte[] inputBytes)
+                    if ((result as byte[] ?? (result is string text ? System.Text.Encoding.Latin1.GetBytes(text) : null)) is byte[] inputBytes)
                     {
                         Logger.Info($"Successfully retrieved external arming inputs. Length: {inputBytes.Length}");
                         return inputBytes;

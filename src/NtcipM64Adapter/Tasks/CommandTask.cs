@@ -18,7 +18,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks
             IMessageBroker messageBroker, ICommandTaskConfig config, IRepository<CommandResponseDb> repository)
             : base(statusMap, connectionParameters, dependencyResolver, messageBroker, config, repository) {}
 
-        protected override (ResponseStatusType status, Parameter parameter) CreateResponse(CommandType type,
+        protected override (ResponseStatusType status, Parameter response) CreateResponse(CommandType type,
             List<Parameter> parameters, ISnmpLextmClientNtcip snmpClient)
         {
             switch (type)
@@ -71,7 +71,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks
                 case CommandType.TssResynchronizeSamplingPeriod:
                 {
                     var response = snmpClient.ResetAndSynchronize(5);
-                    return NewResponse("TssResynchronizeSamplingPeriod", "5");
+                    return NewResponse("TssResynchronizeSamplingPeriod", response);
                 }
                 case CommandType.TssGetExternalArmingInputs:
                 {
@@ -101,7 +101,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks
                 {
                     var values = parameters.Where(x => x.Key == "values").First();
                     var zoneNumber = parameters.Where(x => x.Key == "sensorZoneNumber").First();
-                    var response = snmpClient.SetTheBuildImageParameter((int)zoneNumber.Value, (SnmpModels.ImageData)values.Value);
+                    var response = snmpClient.SetTheBuildImageParameter((int)zoneNumber.Value, (Snmp.SnmpModels.ImageData)values.Value);
                     return NewResponse("TssSetBuildImageParameter", response);
                 }
                 case CommandType.TssSetCancelBuildInProgress:

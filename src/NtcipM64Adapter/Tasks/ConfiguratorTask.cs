@@ -22,7 +22,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks
             IRepository<CommandResponseDb> repository)
             : base(statusMap, connectionParameters, dependencyResolver, messageBroker, config, repository)
         { }
-        protected override (ResponseStatusType status, Parameter responseParameter) CreateResponse(CommandType type, List<Parameter> parameters, ISnmpLextmClientNtcip snmpClient)
+        protected override (ResponseStatusType status, Parameter response) CreateResponse(CommandType type, List<Parameter> parameters, ISnmpLextmClientNtcip snmpClient)
         {
             Parameter param1, param2;
             object result;

@@ -1,6 +1,5 @@
 using Braroro.Elvovia.TC.Libs.DataModels;
 using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Abstractions.Data;
-using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Assets.Data.Repository;
 using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Data.Models;
 using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Utility;
 using System.Collections.Generic;

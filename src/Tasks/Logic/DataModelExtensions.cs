@@ -45,12 +45,15 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks.Loggic
                                 Type = sample.SampleType,
                                 Unit = sample.SampleUnitType,
                             },
-                            Value = sample.Value,
+                            Value = sample.Value == null ? null : BitConverter.ToDouble(sample.Value, 0),
                             Period = sample.Period
                         });
                     }
                 }
 
+                // The samples of a measurement without classifications are stored under a classification without uid.
+                measurement.Samples = measurement.Classifications.FirstOrDefault(c => c.UId == null)?.Samples;
+                measurement.Classifications.RemoveAll(c => c.UId == null);
                 mc.Items.Add(measurement);
             }
 
@@ -69,7 +72,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks.Loggic
                     MeasurementClassificationsData = new List<MeasurementClassificationDataDb>()
                 };
 
-                foreach (var classifiedMeasurement in measurement.Classifications)
+                foreach (var classifiedMeasurement in measurement.Classifications ?? new List<MeasurementClassificationData> { new MeasurementClassificationData { Samples = measurement.Samples } })
                 {
                     mesurementDb.MeasurementClassificationsData.Add(new MeasurementClassificationDataDb()
                     {

@@ -9,7 +9,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks.Loggic
 {
     static class StatusMapExtensions
     {
-        public static (Asset, ISnmpClientLextmConfiguration, Asset[])[] GetNtcip1209DetectionUnits(
+        public static (Asset detectionUnit, ISnmpClientLextmConfiguration connection, Asset[] detectors)[] GetNtcip1209DetectionUnits(
             this IStatusMap statusMap, IConnectionConfig config)
         {
             var detectors = statusMap.Asset.GetAll(AssetType.NTCIP1209Detector).ToArray();

@@ -1,4 +1,5 @@
 using Braroro.Elvovia.TC.Libs.Abstractions.Lextm.SharpSnmpLib.SnmpClient;
+using Lextm.SharpSnmpLib;
 
 namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Config
 {

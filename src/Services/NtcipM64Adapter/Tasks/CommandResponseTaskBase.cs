@@ -126,6 +126,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks
         {
             Logger.Info("Saving Command Response into DB.");
             repository.Store(commandResponseToStore, config.Source);
+            commandResponseToStore.Clear();
         }
 
         private void TryToSend(object sender)

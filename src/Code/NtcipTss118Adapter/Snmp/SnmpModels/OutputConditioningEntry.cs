@@ -1,6 +1,4 @@
-using Lextm.SharpSnmpLib.Pipeline;
 using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp;
-using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.AbstractSnmpObjects;
 
 namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.SnmpModels
 {

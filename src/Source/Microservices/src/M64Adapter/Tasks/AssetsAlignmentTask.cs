@@ -65,12 +65,12 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks
             var toRemoveDetectors = new ConcurrentBag<Asset>();
 
             Parallel.ForEach(detectionsUnits.Where(du =>
-                    config.TestAssetID == null || config.TestAssetID.Contains(du.du.Id)),
+                    config.TestAssetID == null || config.TestAssetID.Contains(du.detectionUnit.Id)),
                 asset =>
                 {
                     try
                     {
-                        var id = $"Detection Unit with Id {@asset.du.Id} | ";
+                        var id = $"Detection Unit with Id {@asset.detectionUnit.Id} | ";
 
                         Logger.Info(id);
 
@@ -98,7 +98,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks
 
                             if (!sensorZones.Any(d => int.Parse(serverDetector.Code) == d.Code))
                             {
-                                toRemoveDetectors.Add(serverDetector.RemoveDetector(@asset.du.Id));
+                                toRemoveDetectors.Add(serverDetector.RemoveDetector(@asset.detectionUnit.Id));
                             }
                         }
 
@@ -107,7 +107,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks
                             if (!detectors.Any(d => int.Parse(d.Code) == sensorZones[index].Code))
                             {
                                 newDetectors.Add(
-                                        @asset.du.CreateDetector(
+                                        @asset.detectionUnit.CreateDetector(
                                             sensorZones[index].Code,
                                             config.SystemUid,
                                             config.DetectorTypeId));

@@ -41,7 +41,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks
         private readonly object locker = new object();
         private readonly TimingCache timingCache = new TimingCache();
 
-        private ITimer timerSend;
+        private Libs.Abstractions.Util.ITimer timerSend;
 
         public CollectDataFromTssTask(IStatusMap statusMap, IAlarmManagerClient alarmManagerClient, IConnectionConfig connectionConfig, IJsonSerializer jsonSerializer, IDependencyResolver dependencyResolver, IMessageBroker messageBroker, IRepository<MeasurementDb> repository, WorkerCache.IAlarmCache alarmCache, ICollectDataFromTssTaskConfig config)
         {
@@ -84,7 +84,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks
                     try
                     {
                         Logger.Info($"Connecting to {asset.detectionUnit.Uid}.");
-                        var snmpClient = dependencyResolver.ResolveSnmpClientNtcip(asset.communicationConfig);
+                        var snmpClient = dependencyResolver.ResolveSnmpClientNtcip(asset.connection);
                         snmpClient.CreateRequest();
 
                         var result = TryGetSensors(snmpClient, asset.detectionUnit, asset.detectors, out var sensors, out var globalException);

@@ -7,7 +7,6 @@ using Braroro.Elvovia.TC.Libs.Abstractions.Logging;
 using Braroro.Elvovia.TC.Libs.Abstractions.ServiceHosting;
 using Braroro.Elvovia.TC.Libs.Abstractions.Util;
 using Braroro.Elvovia.TC.Libs.DataModels;
-using Braroro.Elvovia.TC.Libs.DataModels.Factories;
 using Braroro.Elvovia.TC.Libs.Json.Newtonsoft;
 using Braroro.Elvovia.TC.Libs.Messaging;
 using Braroro.Elvovia.TC.Libs.StatusMap;
