@@ -15,6 +15,7 @@ namespace TssDevice
     public sealed class TssAgent : IDisposable
     {
         private const int NoSuchName = 2;
+        private const int BadValue = 3;
         private readonly SortedDictionary<ObjectIdentifier, ISnmpData> _store = new SortedDictionary<ObjectIdentifier, ISnmpData>();
         private readonly Socket _socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
         private Thread _thread;
@@ -89,6 +90,7 @@ namespace TssDevice
             if (type != PduType.GetRequest && type != PduType.GetNextRequest && type != PduType.SetRequest) return null;
             var answer = new List<Variable>();
             var index = 0;
+            var error = NoSuchName;
             lock (_store)
             {
                 foreach (var v in request.Variables)
@@ -102,7 +104,9 @@ namespace TssDevice
                     }
                     else if (_store.TryGetValue(id, out data) && type == PduType.SetRequest)
                     {
-                        data = v.Data;
+                        // an SNMP v1 agent refuses a value whose type is not the object's (RFC 1157, 4.1.5: badValue)
+                        error = data.GetType() == v.Data?.GetType() ? error : BadValue;
+                        data = error == BadValue ? null : v.Data;
                     }
                     if (data == null)
                     {
@@ -118,11 +122,11 @@ namespace TssDevice
             }
             Console.WriteLine($"{DateTime.Now:yyyy-MM-dd HH:mm:ss.fff} {type} "
                 + string.Join(", ", request.Variables.Select(v => type == PduType.SetRequest ? $"{v.Id}={Printable(v.Data)}" : v.Id.ToString()))
-                + (index == 0 ? " -> noError" : $" -> noSuchName, index {index}"));
+                + (index == 0 ? " -> noError" : $" -> {(error == BadValue ? "badValue" : "noSuchName")}, index {index}"));
             return new SnmpMessage
             {
                 Version = request.Version, Community = request.Community, Type = PduType.GetResponse, RequestId = request.RequestId,
-                ErrorStatus = index == 0 ? 0 : NoSuchName, ErrorIndex = index, Variables = index == 0 ? answer : request.Variables,
+                ErrorStatus = index == 0 ? 0 : error, ErrorIndex = index, Variables = index == 0 ? answer : request.Variables,
             };
         }
 
