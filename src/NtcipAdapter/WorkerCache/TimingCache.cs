@@ -29,7 +29,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.WorkerCache
 			else
 			{
 				var diffSec = sampleEndTime - timings[detectionUnit].sampleEndTime;
-				timings[detectionUnit] = (timings[detectionUnit].start.ToUniversal().AddSeconds(diffSec), sampleEndTime);
+				timings[detectionUnit] = (timings[detectionUnit].start.AddSeconds(diffSec), sampleEndTime);
 			}
 
 			var time = timings[detectionUnit].start.ToUniversal();

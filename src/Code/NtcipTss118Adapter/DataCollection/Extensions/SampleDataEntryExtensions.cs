@@ -30,7 +30,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter
                                 new Sample
                                 {
                                     SampleTime = sampleTime,
-                                    Value = sampleData.Occupancy != -1 ? (double)(sampleData.Occupancy/10) : (double?)null,
+                                    Value = sampleData.Occupancy != -1 ? (double)sampleData.Occupancy/10 : (double?)null,
                                     Period = period,
                                     Type = new SampleTypeInfo(SampleType.Occupancy, SampleUnitType.Percents),
                                     Accuracy = 100,
@@ -116,7 +116,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter
         public static double? GetAvgSpeed(this IEnumerable<SampleDataEntry> samples)
         {
             var speedArray = samples.Select(a => a.Speed != -1 ? a.Speed : 0).ToArray();
-            var volumeArray = samples.Select(a => a.Volume != -1 ? a.Volume : 0).ToArray();
+            var volumeArray = samples.Select(a => a.Volume != -1 && a.Speed != -1 ? a.Volume : 0).ToArray();
 
             var volumeSum = volumeArray.Sum();
 
