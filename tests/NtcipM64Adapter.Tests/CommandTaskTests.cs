@@ -38,7 +38,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tests
                 Command("resync", CommandType.TssResynchronizeSamplingPeriod)));
 
             service.WaitFor<CommandResponseCollection>("CommandResponseQueue", m => m.Count > 0);
-            Assert.True(Wait(() => Directory.GetFiles(Path.Combine(service.Queues, "CommandQueue")).Length == 0));
+            Assert.True(ServiceHarness.Until(() => Directory.GetFiles(Path.Combine(service.Queues, "CommandQueue")).Length == 0));
             var responses = service.Read<CommandResponseCollection>("CommandResponseQueue").Single().Items;
 
             Assert.Equal(new[] { "set", "get", "arming", "resync" }, responses.Select(r => r.UId));
@@ -60,7 +60,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tests
             service.Device[ArmingInputs] = new OctetString(new byte[] { 7 });
             service.Drop("CommandQueue", Commands(Command("arming", CommandType.TssGetExternalArmingInputs)));
 
-            Assert.True(Wait(() => stored.GetAll().Count() == 1), "the response was not stored");
+            Assert.True(ServiceHarness.Until(() => stored.GetAll().Count() == 1), "the response was not stored");
             File.Delete(outgoing);
             var sent = service.WaitFor<CommandResponseCollection>("CommandResponseQueue", m => m.Count > 0);
             System.Threading.Thread.Sleep(3000); // three more recovery and store ticks
@@ -83,13 +83,6 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tests
 
             Assert.Equal(status, answer);
             Assert.Equal(withValue ? ("key", value) : (null, null), (parameter?.Key, parameter?.Value));
-        }
-
-        internal static bool Wait(System.Func<bool> condition)
-        {
-            var watch = System.Diagnostics.Stopwatch.StartNew();
-            while (!condition() && watch.Elapsed.TotalSeconds < 20) System.Threading.Thread.Sleep(200);
-            return condition();
         }
     }
 }

@@ -91,13 +91,16 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tests
         /// <summary>Waits (up to the timeout) until the queue's messages satisfy the condition, and returns them.</summary>
         public List<T> WaitFor<T>(string queue, Func<List<T>, bool> condition, int seconds = 20)
         {
+            Until(() => condition(Read<T>(queue)), seconds);
+            return Read<T>(queue);
+        }
+
+        /// <summary>Waits (up to the timeout) until the condition holds; whether it holds.</summary>
+        public static bool Until(Func<bool> condition, int seconds = 20)
+        {
             var watch = Stopwatch.StartNew();
-            while (true)
-            {
-                var messages = Read<T>(queue);
-                if (condition(messages) || watch.Elapsed.TotalSeconds > seconds) return messages;
-                Thread.Sleep(200);
-            }
+            while (!condition() && watch.Elapsed.TotalSeconds < seconds) Thread.Sleep(200);
+            return condition();
         }
 
         public void Dispose()

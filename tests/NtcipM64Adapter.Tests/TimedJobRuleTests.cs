@@ -1,9 +1,7 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using Braroro.Elvovia.TC.Libs.DataModels;
 using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Abstractions.Data;
 using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Data.Models;
@@ -19,13 +17,6 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tests
     {
         private static SampleDataEntry Entry(int volume, int occupancy, int speed) =>
             new SampleDataEntry { Volume = volume, Occupancy = occupancy, Speed = speed };
-
-        private static bool Until(Func<bool> condition)
-        {
-            var watch = Stopwatch.StartNew();
-            while (!condition() && watch.Elapsed.TotalSeconds < 20) Thread.Sleep(200);
-            return condition();
-        }
 
         [Fact]
         public void ZoneTotalsLeaveOutUnknownValuesAndWeighTheSpeedsByTheVolumesThatHaveOne()
@@ -72,12 +63,12 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tests
             service.Start();
             var repository = service.Host.Services.GetRequiredService<IRepository<MeasurementDb>>();
 
-            Assert.True(Until(() => repository.GetAll().Count() == 2));
+            Assert.True(ServiceHarness.Until(() => repository.GetAll().Count() == 2));
             File.Delete(offline);
             var resent = service.WaitFor<MeasurementCollection>("OutcomingQueueOffline", m => m.Count > 0);
 
             TimedJobTests.AssertZone1Measurements(Assert.Single(resent));
-            Assert.True(Until(() => !repository.GetAll().Any()));
+            Assert.True(ServiceHarness.Until(() => !repository.GetAll().Any()));
         }
     }
 
