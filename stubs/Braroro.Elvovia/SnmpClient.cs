@@ -153,8 +153,7 @@ namespace SnmpClient.Lextm.SharpSnmpNet
             foreach (var variable in answer)
             {
                 var oid = variable.Id.ToString();
-                values[oid] = FromData(variable.Data);
-                values[oid.Substring(0, Math.Max(0, oid.LastIndexOf('.')))] = FromData(variable.Data);
+                values[oid] = values[oid.Substring(0, Math.Max(0, oid.LastIndexOf('.')))] = FromData(variable.Data);
             }
             return values;
         }
