@@ -181,7 +181,7 @@ namespace SnmpClient.Lextm.SharpSnmpNet
         {
             Integer32 number => number.ToInt32(),
             OctetString text => text.ToString(),
-            TimeTicks ticks => ticks.ToUInt32(),
+            TimeTicks ticks => (int)ticks.ToUInt32(),
             _ => data?.ToString(),
         };
     }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -35,17 +36,20 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tests
                 Command("get", CommandType.TssGetImageQuality),
                 Command("configurator's", (CommandType)46),
                 Command("arming", CommandType.TssGetExternalArmingInputs),
-                Command("resync", CommandType.TssResynchronizeSamplingPeriod)));
+                Command("resync", CommandType.TssResynchronizeSamplingPeriod),
+                Command("date", CommandType.TssGetDateAndTime)));
 
             service.WaitFor<CommandResponseCollection>("CommandResponseQueue", m => m.Count > 0);
             Assert.True(ServiceHarness.Until(() => Directory.GetFiles(Path.Combine(service.Queues, "CommandQueue")).Length == 0));
             var responses = service.Read<CommandResponseCollection>("CommandResponseQueue").Single().Items;
 
-            Assert.Equal(new[] { "set", "get", "arming", "resync" }, responses.Select(r => r.UId));
+            Assert.Equal(new[] { "set", "get", "arming", "resync", "date" }, responses.Select(r => r.UId));
             Assert.All(responses, r => Assert.Equal(ResponseStatusType.Executed, r.Status));
             Assert.Equal(55, responses[1].Parameters.Single().Value);
             Assert.Equal(new byte[] { 1, 0xFF }, responses[2].Parameters.Single().Value);
             Assert.Equal(true, responses[3].Parameters.Single().Value);
+            Assert.Equal(new Dictionary<string, int> { ["globalTime"] = 1765000000, ["controllerStandardTimeZone"] = 3600, ["controllerLocalTime"] = 1000 },
+                responses[4].Parameters.Single().Value);
             Assert.Equal(55, ((Integer32)service.Device["1.3.6.1.4.1.1206.4.2.4.5.7.0"]).ToInt32());
         }
 
