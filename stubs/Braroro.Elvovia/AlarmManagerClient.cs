@@ -11,7 +11,8 @@ namespace Braroro.Elvovia.TC.Omnia.AlarmManagerClient
 {
     public interface IAlarmManagerClient
     {
-        /// <summary>Keeps the alarms with no end time as open, drops the ones with an end time, sends them all to <paramref name="queue"/>.</summary>
+        /// <summary>Keeps the alarms with no end time as open, but for one already open for the same asset, code and Details;
+        /// drops the ones with an end time; sends what it kept or dropped to <paramref name="queue"/>.</summary>
         void Merge(IEnumerable<Alarm> alarms, string queue);
 
         /// <summary>The asset's open alarms, each with its end time set to <paramref name="time"/>.</summary>
@@ -31,11 +32,14 @@ namespace Braroro.Elvovia.TC.Omnia.AlarmManagerClient
 
         public void Merge(IEnumerable<Alarm> alarms, string queue)
         {
-            var merged = alarms?.ToList() ?? new List<Alarm>();
-            foreach (var alarm in merged)
+            var merged = new List<Alarm>();
+            foreach (var alarm in alarms ?? Enumerable.Empty<Alarm>())
             {
-                if (alarm.EndTime == null) opened[alarm.Uid] = alarm;
-                else opened.TryRemove(alarm.Uid, out _);
+                if (alarm.EndTime != null) opened.TryRemove(alarm.Uid, out _);
+                else if (opened.Values.Any(a => a.AssociatedAsset == alarm.AssociatedAsset && a.Code == alarm.Code
+                    && a.GetParameter<string>("Details") == alarm.GetParameter<string>("Details"))) continue;
+                else opened[alarm.Uid] = alarm;
+                merged.Add(alarm);
             }
             if (merged.Count > 0) messageBroker.Send(queue, merged);
         }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using Braroro.Elvovia.TC.Libs.DataModels;
 using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Abstractions.Data;
 using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Data.Models;
@@ -38,17 +39,20 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tests
             service.Device[MaxZones] = new Integer32(3);
             service.Start();
 
-            var noZones = TimedJobTests.Alarms(service, a => a.Count >= 2);
+            var noZones = TimedJobTests.Alarms(service, a => a.Count > 0);
+            Thread.Sleep(3000); // three more ticks of the same fault
             service.Device[Zone1FirstSample] = new Integer32(0);
             service.Device[MaxZones] = new Integer32(2);
-            var noData = TimedJobTests.Alarms(service, a => TimedJobTests.Closed(a, NoZones) && a.Any(o => TimedJobTests.Details(o) == NoData));
+            TimedJobTests.Alarms(service, a => TimedJobTests.Closed(a, NoZones) && a.Any(o => TimedJobTests.Details(o) == NoData));
+            Thread.Sleep(3000);
             service.Device[Zone1FirstSample] = new Integer32(1);
-            var flowing = TimedJobTests.Alarms(service, a => TimedJobTests.Closed(a, NoData));
+            var alarms = TimedJobTests.Alarms(service, a => TimedJobTests.Closed(a, NoData));
 
-            Assert.All(noZones, a => Assert.Equal(("MEASUREMENT", TimedJobTests.Unit, (DateTime?)null, NoZones),
-                (a.Code, a.AssociatedAsset, a.EndTime, TimedJobTests.Details(a))));
-            Assert.True(TimedJobTests.Closed(noData, NoZones));
-            Assert.True(TimedJobTests.Closed(flowing, NoData));
+            Assert.Equal(("MEASUREMENT", TimedJobTests.Unit, (DateTime?)null, NoZones),
+                (noZones[0].Code, noZones[0].AssociatedAsset, noZones[0].EndTime, TimedJobTests.Details(noZones[0])));
+            Assert.Equal(new[] { (NoZones, false), (NoZones, true), (NoData, false), (NoData, true) },
+                alarms.Select(a => (TimedJobTests.Details(a), a.EndTime.HasValue)));
+            Assert.True(TimedJobTests.Closed(alarms, NoZones) && TimedJobTests.Closed(alarms, NoData));
             Assert.Single(service.Read<MeasurementCollection>("OutcomingQueueLive"));
         }
 

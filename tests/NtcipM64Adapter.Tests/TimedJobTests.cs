@@ -75,18 +75,18 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tests
             service.Start();
 
             var opened = Alarms(service, a => a.Count > 0);
-            var down = service.WaitFor<DiagnosticStatusCollection>("DiagnosticStatusQueue", m => m.Count >= 3).Take(3).Select(c => c.Items.Single());
+            var down = service.WaitFor<DiagnosticStatusCollection>("DiagnosticStatusQueue", m => m.Count >= 9).Take(3).Select(c => c.Items.Single()); // three ticks down
             service.Device["1.3.6.1.4.1.1206.4.2.4.3.4.1.7.1.1.1"] = service.Device["1.3.6.1.4.1.1206.4.2.4.3.4.1.7.2.1.1"] = new Integer32(SampleDataEntry.DataQuality.HIGH);
             service.Device[SystemStatus] = new Integer32(2);
-            var alarms = Alarms(service, a => Closed(a, "DiagError"));
+            Alarms(service, a => Closed(a, "DiagError"));
             var up = service.WaitFor<DiagnosticStatusCollection>("DiagnosticStatusQueue",
                 m => m.Any(c => c.Items.Single().AssociatedAsset == Zone1 && c.Items.Single().Status == (int)WellKnownTrafficDetectorStatusType.UNKNOWN));
 
             Assert.Equal(new[] { (Unit, (int)WellKnownDetectionUnitStatusType.FAILURE), (Zone1, (int)WellKnownTrafficDetectorStatusType.DISABLED),
                 (Zone3, (int)WellKnownTrafficDetectorStatusType.DISABLED) }, down.Select(s => (s.AssociatedAsset, s.Status)));
             Assert.Equal(("DIAGNOSTIC", Unit, (DateTime?)null, "DiagError"), (opened[0].Code, opened[0].AssociatedAsset, opened[0].EndTime, Details(opened[0])));
-            Assert.True(Closed(alarms, "DiagError"));
-            Assert.DoesNotContain(alarms, a => Details(a) != "DiagError");
+            Assert.Equal(new[] { (opened[0].Uid, "DiagError", false), (opened[0].Uid, "DiagError", true) },
+                service.Read<List<Alarm>>("AlarmQueue").SelectMany(a => a).Select(a => (a.Uid, Details(a), a.EndTime.HasValue)));
             Assert.Contains(up, c => c.Items.Single().AssociatedAsset == Unit && c.Items.Single().Status == (int)WellKnownDetectionUnitStatusType.AVAILABLE);
         }
 
