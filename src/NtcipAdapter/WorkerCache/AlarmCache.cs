@@ -44,25 +44,29 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.WorkerCache
 
         public void Flush()
         {
-            try
+            lock (alarmsInCurrentWindow)
             {
-                var alarms = GetAllCurrentAlarms();
-                if (alarms != null && alarms.Count() > 0)
+                try
                 {
-                    foreach (var alarm in alarms)
+                    var alarms = GetAllCurrentAlarms();
+                    if (alarms != null && alarms.Count() > 0)
                     {
-                        Logger.Info($"alarm flushing for this device with assotiated asset uid {alarm.AssociatedAsset} " +
-                                    $"with details{alarm.GetParameter<Parameter>("Details")} and with code {alarm.Code} at start time {alarm.StartTime} - " +
-                                    $" Alarms flushed.");
+                        foreach (var alarm in alarms)
+                        {
+                            Logger.Info($"alarm flushing for this device with assotiated asset uid {alarm.AssociatedAsset} " +
+                                        $"with details{alarm.GetParameter<Parameter>("Details")} and with code {alarm.Code} at start time {alarm.StartTime} - " +
+                                        $" Alarms flushed.");
+                        }
                     }
+                    alarmManagerClient.Merge(alarms, config.AlarmQueue);
+                    // Takes out only the alarms it merged: the ones other tasks add meanwhile wait for the next flush.
+                    for (var count = alarms.Count(); count > 0; count--) alarmsInCurrentWindow.TryDequeue(out _);
+                    Logger.Info($"{alarms.Count()} Alarms flushed.");
                 }
-                alarmManagerClient.Merge(alarms, config.AlarmQueue);
-                Clear();
-                Logger.Info($"{alarms.Count()} Alarms flushed.");
-            }
-            catch (Exception e)
-            {
-                Logger.Error($"Flush - error: " + e.Message, e);
+                catch (Exception e)
+                {
+                    Logger.Error($"Flush - error: " + e.Message, e);
+                }
             }
         }
     }

@@ -82,7 +82,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks
                 {
                     var input = parameters.Where(x => x.Key == "input").First();
                     var response = snmpClient.ConfiguringExternalArmingInputs(input.Value as byte[]);
-                    return NewResponse("TssGetExternalArmingInputs", response);
+                    return NewResponse("TssSetExternalArmingInputs", response);
                 }
                 case CommandType.TssSetDisableDetection:
                 {
@@ -187,7 +187,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks
                 {
                     var text = parameters.Where(x => x.Key == "cameraNameLabel").First();
                     var number = parameters.Where(x => x.Key == "cameraNumber").First();
-                    var response = snmpClient.SetCameraNameLabel((int)number.Value, (int)text.Value);
+                    var response = snmpClient.SetCameraNameLabel((int)number.Value, (string)text.Value);
                     return NewResponse("TssSetCameraNameLabel", response);
                 }
                 case CommandType.TssGetMaximumCameraCount:

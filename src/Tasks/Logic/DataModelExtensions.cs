@@ -69,10 +69,11 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks.Loggic
                 {
                     AssociatedAsset = measurement.AssociatedAsset,
                     MeasurementTime = measurement.MeasurementTime,
+                    MeasurementType = measurement.Type,
                     MeasurementClassificationsData = new List<MeasurementClassificationDataDb>()
                 };
 
-                foreach (var classifiedMeasurement in measurement.Classifications ?? new List<MeasurementClassificationData> { new MeasurementClassificationData { Samples = measurement.Samples } })
+                foreach (var classifiedMeasurement in !measurement.Classifications.IsNullOrEmpty() ? measurement.Classifications : new List<MeasurementClassificationData> { new MeasurementClassificationData { Samples = measurement.Samples } })
                 {
                     mesurementDb.MeasurementClassificationsData.Add(new MeasurementClassificationDataDb()
                     {
@@ -107,7 +108,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks.Loggic
             return local ? dateTimeOffset.LocalDateTime : dateTimeOffset.UtcDateTime;
         }
 
-        public static DateTime UnixMillisecondsToDateTime(int timestamp, bool local = false)
+        public static DateTime UnixMillisecondsToDateTime(long timestamp, bool local = false)
         {
             var dateTimeOffset = DateTimeOffset.FromUnixTimeMilliseconds(timestamp);
 
@@ -116,6 +117,6 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks.Loggic
         }
 
         public static DateTime ToUniversal(this DateTime sampleTime) =>
-            DateTime.SpecifyKind(new DateTime(sampleTime.Year, sampleTime.Month, sampleTime.Day, sampleTime.Hour, sampleTime.Minute, sampleTime.Second, DateTimeKind.Local) - TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now), DateTimeKind.Utc);
+            DateTime.SpecifyKind(new DateTime(sampleTime.Year, sampleTime.Month, sampleTime.Day, sampleTime.Hour, sampleTime.Minute, sampleTime.Second, DateTimeKind.Local) - TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.SpecifyKind(sampleTime, DateTimeKind.Local)), DateTimeKind.Utc);
     }
 }

@@ -78,13 +78,13 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks
             List<CommandResponse> commandResponses = new List<CommandResponse>();
             foreach (Command command in commandCollection)
             {
-                var assetConnectionConfig = statusMap.Asset.Get(command.AssociatedAsset).GetAssetConnection(connectionConfig);
-                var client = dependencyResolver.ResolveSnmpClientNtcip(assetConnectionConfig);
-
-                client.CreateRequest();
-
                 try
                 {
+                    var assetConnectionConfig = statusMap.Asset.Get(command.AssociatedAsset).GetAssetConnection(connectionConfig);
+                    var client = dependencyResolver.ResolveSnmpClientNtcip(assetConnectionConfig);
+
+                    client.CreateRequest();
+
                     var response = CreateResponse(command.Type, command.Parameters, client);
 
                     if (response.status != ResponseStatusType.Unknown || response.response != null)
@@ -112,21 +112,24 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks
                 if (!messageBroker.Send(config.OutcomingQueue, new CommandResponseCollection(responses)))
                 {
                     Logger.Info("Error sending assets. Storing for future send.");
-                    commandResponseToStore.AddRange(responses);
+                    lock (commandResponseToStore) commandResponseToStore.AddRange(responses);
                 }
             }
             catch (Exception ex)
             {
                 Logger.Warn("Error sending command response. Storing for future send.", ex);
-                commandResponseToStore.AddRange(responses);
+                lock (commandResponseToStore) commandResponseToStore.AddRange(responses);
             }
         }
 
         private void StoreCommandResponse(object sender)
         {
             Logger.Info("Saving Command Response into DB.");
-            repository.Store(commandResponseToStore, config.Source);
-            commandResponseToStore.Clear();
+            lock (commandResponseToStore)
+            {
+                repository.Store(commandResponseToStore, config.Source);
+                commandResponseToStore.Clear();
+            }
         }
 
         private void TryToSend(object sender)

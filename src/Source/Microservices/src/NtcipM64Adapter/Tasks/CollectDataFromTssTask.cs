@@ -154,9 +154,9 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks
 
                     Logger.Info(logtag + "Data: " + jsonSerializer.Serialize(sampleData));
 
-                    var dateSample = Clock.Now.RoundToPeriod(config.Timer.Interval);
+                    var dateSample = Clock.Now.ToUniversalTime().RoundToPeriod(config.Timer.Interval);
 
-                    if (sampleData == null || detectionUnit.MeasurementClassifications?.Count() < sampleData.Select(c => c.ZoneClass).Distinct().Count())
+                    if (sampleData.IsNullOrEmpty() || detectionUnit.MeasurementClassifications?.Count() < sampleData.Select(c => c.ZoneClass).Distinct().Count())
                     {
                         Logger.Warn(logtag + "Error in getting sensor data with sensor with UID " + sensor.Uid);
                         globalException = new ArgumentException("Error in getting sensor data");
@@ -166,7 +166,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks
                     dateSample = config.UseServerTime switch
                     {
                         true => dateSample,
-                        _ => timingCache.GetSampleTimeValue(sampleData.FirstOrDefault().EndTime).ToUniversal()
+                        _ => timingCache.GetSampleTimeValue(sampleData.FirstOrDefault().EndTime)
                     };
 
                     if (!timingCache.GetSampleTime(detectionUnit.Uid, sensor.Code, sampleData.FirstOrDefault().EndTime, config.Timer.Interval))
@@ -183,6 +183,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks
                     if (dateSample > universalTime.AddSeconds(-universalTime.Second).AddMinutes(6) || dateSample < universalTime.AddSeconds(-universalTime.Second).AddMinutes(-6))
                     {
                         Logger.Info($"wrong measurement time from {detectionUnit.Id} device - {dateSample} is bigger than {universalTime.AddSeconds(-universalTime.Second).AddMinutes(6)} or less than {universalTime.AddSeconds(-universalTime.Second).AddMinutes(-6)} current server utc time. Discarding data");
+                        continue;
                     }
 
                     var classifications = new List<MeasurementClassificationData>();
@@ -332,7 +333,8 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks
         {
             if (device?.Uid == null)
             {
-                Logger.Debug($"Alarm cannot be sent: asset not found for Id={device.Id.ToString()}");
+                Logger.Debug($"Alarm cannot be sent: asset not found for Id={device?.Id.ToString()}");
+                return;
             }
 
             lock (locker)
