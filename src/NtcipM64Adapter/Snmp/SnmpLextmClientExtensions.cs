@@ -109,110 +109,119 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp
         /// </returns>
         public static bool? ResetAndSynchronize(this ISnmpClientLextm client, int sensorSystemReset)
         {
-            // Get timeout
-            var getTimeoutOid = "1.3.6.1.4.1.1206.4.2.6.3.6";
-            Logger.Info($"Sending SNMP GET for OID: {getTimeoutOid}");
-            var getTimeoutResult = Messenger.Get(
-                VersionCode.V1,
-                new IPEndPoint(IPAddress.Parse(client.GetHost()), client.GetPort()),
-                new OctetString(client.GetCommunity()),
-                new List<Variable> { new Variable(new ObjectIdentifier(getTimeoutOid)) },
-                client.GetTimeout());
-            TimeTicks timeoutValue = null;
-            if (getTimeoutResult != null)
+            try
             {
-                timeoutValue = getTimeoutResult[0].Data as TimeTicks;
-                if (timeoutValue != null)
+                // Get timeout
+                var getTimeoutOid = "1.3.6.1.4.1.1206.4.2.6.3.6";
+                Logger.Info($"Sending SNMP GET for OID: {getTimeoutOid}");
+                var getTimeoutResult = Messenger.Get(
+                    VersionCode.V1,
+                    new IPEndPoint(IPAddress.Parse(client.GetHost()), client.GetPort()),
+                    new OctetString(client.GetCommunity()),
+                    new List<Variable> { new Variable(new ObjectIdentifier(getTimeoutOid)) },
+                    client.GetTimeout());
+                TimeTicks timeoutValue = null;
+                if (getTimeoutResult != null)
                 {
-                    Logger.Info($"Received value for OID {getTimeoutOid}: {timeoutValue.ToTimeSpan().Seconds} seconds");
+                    timeoutValue = getTimeoutResult[0].Data as TimeTicks;
+                    if (timeoutValue != null)
+                    {
+                        Logger.Info($"Received value for OID {getTimeoutOid}: {timeoutValue.ToTimeSpan().Seconds} seconds");
+                    }
                 }
-            }
-            if (timeoutValue == null)
-            {
-                Logger.Info($"Failed to retrieve value for OID {getTimeoutOid}");
-                return null;
-            }
-            var timeout = timeoutValue.ToTimeSpan().Seconds;
-
-            // Get SensorState
-            var sensorStateOid = "1.3.6.1.4.1.1206.4.2.4.1.2.0";
-            Logger.Info($"Sending SNMP GET for OID: {sensorStateOid}");
-            var getSensorStateResult = Messenger.Get(
-                VersionCode.V1,
-                new IPEndPoint(IPAddress.Parse(client.GetHost()), client.GetPort()),
-                new OctetString(client.GetCommunity()),
-                new List<Variable> { new Variable(new ObjectIdentifier(sensorStateOid)) },
-                client.GetTimeout());
-            Integer32 sensorStateValue = null;
-            if (getSensorStateResult != null)
-            {
-                sensorStateValue = getSensorStateResult[0].Data as Integer32;
-                if (sensorStateValue != null)
+                if (timeoutValue == null)
                 {
-                    Logger.Info($"Received value for OID {sensorStateOid}: {sensorStateValue.ToInt32()}");
+                    Logger.Info($"Failed to retrieve value for OID {getTimeoutOid}");
+                    return null;
                 }
-            }
-            if (sensorStateValue == null)
-            {
-                Logger.Info($"Failed to retrieve value for OID {sensorStateOid}");
-                return null;
-            }
+                var timeout = (int)timeoutValue.ToTimeSpan().TotalSeconds;
 
-            // Return false if sensorState is 3, 4, or 5
-            if (sensorStateValue.ToInt32() == 3 || sensorStateValue.ToInt32() == 4 || sensorStateValue.ToInt32() == 5)
-            {
-                return false;
-            }
-
-            // Set SensorSystemReset
-            var sensorSystemResetOid = "1.3.6.1.4.1.1206.4.2.4.1.1.0";
-            Logger.Info($"Sending SNMP SET for OID: {sensorSystemResetOid} with value: {sensorSystemReset}");
-            var setResult = Messenger.Set(
-                VersionCode.V1,
-                new IPEndPoint(IPAddress.Parse(client.GetHost()), client.GetPort()),
-                new OctetString(client.GetCommunity()),
-                new List<Variable> { new Variable(new ObjectIdentifier(sensorSystemResetOid), new Integer32(sensorSystemReset)) },
-                client.GetTimeout());
-            if (setResult == null)
-            {
-                Logger.Info($"Failed to set value for OID {sensorSystemResetOid}");
-                return null;
-            }
-
-            do
-            {
-                // Fetch value of OID 1.3.6.1.4.1.1206.4.2.4.1.2.0
-                sensorStateOid = "1.3.6.1.4.1.1206.4.2.4.1.2.0";
-                Logger.Info($"Sending SNMP GET (loop) for OID: {sensorStateOid}");
-                var getSensorStateLoopResult = Messenger.Get(
+                // Get SensorState
+                var sensorStateOid = "1.3.6.1.4.1.1206.4.2.4.1.2.0";
+                Logger.Info($"Sending SNMP GET for OID: {sensorStateOid}");
+                var getSensorStateResult = Messenger.Get(
                     VersionCode.V1,
                     new IPEndPoint(IPAddress.Parse(client.GetHost()), client.GetPort()),
                     new OctetString(client.GetCommunity()),
                     new List<Variable> { new Variable(new ObjectIdentifier(sensorStateOid)) },
                     client.GetTimeout());
-                if (getSensorStateLoopResult == null)
+                Integer32 sensorStateValue = null;
+                if (getSensorStateResult != null)
                 {
-                    Logger.Info($"Failed to retrieve value for OID {sensorStateOid} in loop");
+                    sensorStateValue = getSensorStateResult[0].Data as Integer32;
+                    if (sensorStateValue != null)
+                    {
+                        Logger.Info($"Received value for OID {sensorStateOid}: {sensorStateValue.ToInt32()}");
+                    }
+                }
+                if (sensorStateValue == null)
+                {
+                    Logger.Info($"Failed to retrieve value for OID {sensorStateOid}");
                     return null;
                 }
-                var getSensorStateLoopValue = getSensorStateLoopResult[0].Data as Integer32;
-                if (getSensorStateLoopValue != null)
+
+                // Return false if sensorState is 3, 4, or 5
+                if (sensorStateValue.ToInt32() == 3 || sensorStateValue.ToInt32() == 4 || sensorStateValue.ToInt32() == 5)
                 {
-                    Logger.Info($"Received value for OID {sensorStateOid} in loop: {getSensorStateLoopValue.ToInt32()}");
-                    if (getSensorStateLoopValue.ToInt32() == 2)
-                    {
-                        return true;
-                    }
-                    else if (getSensorStateLoopValue.ToInt32() != 3)
-                    {
-                        return false;
-                    }
+                    return false;
                 }
 
-                timeout--;
-            } while (timeout > 0 && sensorStateValue.ToInt32() == 3);
+                // Set SensorSystemReset
+                var sensorSystemResetOid = "1.3.6.1.4.1.1206.4.2.4.1.1.0";
+                Logger.Info($"Sending SNMP SET for OID: {sensorSystemResetOid} with value: {sensorSystemReset}");
+                var setResult = Messenger.Set(
+                    VersionCode.V1,
+                    new IPEndPoint(IPAddress.Parse(client.GetHost()), client.GetPort()),
+                    new OctetString(client.GetCommunity()),
+                    new List<Variable> { new Variable(new ObjectIdentifier(sensorSystemResetOid), new Integer32(sensorSystemReset)) },
+                    client.GetTimeout());
+                if (setResult == null)
+                {
+                    Logger.Info($"Failed to set value for OID {sensorSystemResetOid}");
+                    return null;
+                }
 
-            return null;
+                do
+                {
+                    // Fetch value of OID 1.3.6.1.4.1.1206.4.2.4.1.2.0
+                    sensorStateOid = "1.3.6.1.4.1.1206.4.2.4.1.2.0";
+                    Logger.Info($"Sending SNMP GET (loop) for OID: {sensorStateOid}");
+                    var getSensorStateLoopResult = Messenger.Get(
+                        VersionCode.V1,
+                        new IPEndPoint(IPAddress.Parse(client.GetHost()), client.GetPort()),
+                        new OctetString(client.GetCommunity()),
+                        new List<Variable> { new Variable(new ObjectIdentifier(sensorStateOid)) },
+                        client.GetTimeout());
+                    if (getSensorStateLoopResult == null)
+                    {
+                        Logger.Info($"Failed to retrieve value for OID {sensorStateOid} in loop");
+                        return null;
+                    }
+                    var getSensorStateLoopValue = getSensorStateLoopResult[0].Data as Integer32;
+                    if (getSensorStateLoopValue != null)
+                    {
+                        Logger.Info($"Received value for OID {sensorStateOid} in loop: {getSensorStateLoopValue.ToInt32()}");
+                        if (getSensorStateLoopValue.ToInt32() == 2)
+                        {
+                            return true;
+                        }
+                        else if (getSensorStateLoopValue.ToInt32() != 3)
+                        {
+                            return false;
+                        }
+                    }
+
+                    System.Threading.Thread.Sleep(1000);
+                    timeout--;
+                } while (timeout > 0);
+
+                return null;
+            }
+            catch (Exception ex)
+            {
+                Logger.Warn($"Error while resetting and synchronizing the sensor: {ex.Message}");
+                return null;
+            }
         }
 
         /// <summary>
@@ -253,7 +262,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp
                     return null;
                 }
 
-                var timeout = timeoutValue.ToTimeSpan().Seconds;
+                var timeout = (int)timeoutValue.ToTimeSpan().TotalSeconds;
                 Logger.Info($"Sending SNMP GET for OID: {SensorState}");
                 result = Messenger.Get(
                     VersionCode.V1,
@@ -326,8 +335,9 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp
                                 }
                             }
 
+                            System.Threading.Thread.Sleep(1000);
                             timeout--;
-                        } while (timeout > 0 && sensorState.ToInt32() == 3);
+                        } while (timeout > 0);
                     }
                 }
                 else
@@ -1024,22 +1034,20 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp
 
                 int? sensorTechnologyReturned = (dynamic)value;
 
-                var appendIndex = $".{sensorZoneNumber}";
-
                 switch (sensorTechnologyReturned)
                 {
                     case 3:
 
                         // Configure image build parameters
                         client.CreatePdu(PduTypesLextm.SET);
-                        client.AddVariable($"{ImageZoneNumber}{appendIndex}", values.ImageZoneNumber);
-                        client.AddVariable($"{ImageType}{appendIndex}", values.ImageType);
-                        client.AddVariable($"{ImageOverlayType}{appendIndex}", values.ImageOverlayType);
-                        client.AddVariable($"{ImageFormat}{appendIndex}", values.ImageFormat);
-                        client.AddVariable($"{ImageQuality}{appendIndex}", values.ImageQuality);
+                        client.AddVariable($"{ImageZoneNumber}", values.ImageZoneNumber);
+                        client.AddVariable($"{ImageType}", values.ImageType);
+                        client.AddVariable($"{ImageOverlayType}", values.ImageOverlayType);
+                        client.AddVariable($"{ImageFormat}", values.ImageFormat);
+                        client.AddVariable($"{ImageQuality}", values.ImageQuality);
                         client.AddVariable($"{BuildImageCmd}", 1);
 
-                        if (!client.Set().HasValue)
+                        if (client.Set() != true)
                         {
                             Logger.Warn("Failed to set values for image building.");
                             return null;
@@ -1053,13 +1061,13 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp
                 do
                 {
                     client.CreatePdu(PduTypesLextm.GET);
-                    client.AddVariable($"{BuildImageStatus}{appendIndex}");
+                    client.AddVariable($"{BuildImageStatus}");
 
                     getResult = client.Get();
 
                     if (getResult != null)
                     {
-                        if (getResult.TryGetValue($"{BuildImageStatus}{appendIndex}", out value))
+                        if (getResult.TryGetValue($"{BuildImageStatus}", out value))
                         {
                             result = (dynamic)value;
 
@@ -1073,13 +1081,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp
 
                                 case 2:
                                 case 9:
-                                    client.CreatePdu(PduTypesLextm.SET);
-                                    client.AddVariable($"{BuildImageCmd}", 2);
-                                    if (!client.Set().HasValue)
-                                    {
-                                        Logger.Warn("Failed to set image building command.");
-                                        return null;
-                                    }
+                                    // Image build in progress: read its status again
                                     break;
 
                                 default:
@@ -1135,8 +1137,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp
                 client.CreateRequest();
                 client.CreatePdu(PduTypesLextm.GET);
                 client.AddVariable(SensorTechnology);
-                var appendIndex = $".{sensorZoneNumber}";
-                client.AddVariable($"{BuildImageStatus}{appendIndex}");
+                client.AddVariable($"{BuildImageStatus}");
 
                 var getResult = client.Get();
 
@@ -1154,7 +1155,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp
 
                 int? sensorTechnologyReturned = (dynamic)value;
 
-                if (!getResult.TryGetValue($"{BuildImageStatus}{appendIndex}", out value))
+                if (!getResult.TryGetValue($"{BuildImageStatus}", out value))
                 {
                     Logger.Warn($"Failed to retrieve {nameof(BuildImageStatus)} for sensorZoneNumber {sensorZoneNumber}.");
                     return null;
@@ -1166,7 +1167,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp
                 {
                     client.CreatePdu(PduTypesLextm.SET);
                     client.AddVariable($"{BuildImageCmd}", 2);
-                    result = client.Set().HasValue;
+                    result = client.Set();
                     if (result != true)
                     {
                         Logger.Warn($"Failed to set the {nameof(BuildImageCmd)} for cancelling the build in progress for sensorZoneNumber {sensorZoneNumber}.");

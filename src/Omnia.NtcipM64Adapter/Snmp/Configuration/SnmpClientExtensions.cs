@@ -102,9 +102,9 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
         {
             var pdu = client.CreatePdu(PduTypesLextm.Get);
 
-            var variableBindings = pdu.AddVariable("1.3.6.1.4.1.1206.4.2.6.3.2").Get();
+            var variableBindings = pdu.AddVariable("1.3.6.1.4.1.1206.4.2.6.3.2.0").Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.6.3.2");
+            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.6.3.2.0");
         }
 
         public static int? DetermineMaximumNumberOfClasses(this ISnmpClientLextm client, int sensorZoneNumber)

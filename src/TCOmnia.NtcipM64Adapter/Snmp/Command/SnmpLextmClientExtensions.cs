@@ -50,7 +50,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Command
                                 ?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.5.2.1.2");
         }
 
-        public static bool? SetCameraNameLabel(this ISnmpClientLextm client, int cameraNumber, int cameraNameLabel)
+        public static bool? SetCameraNameLabel(this ISnmpClientLextm client, int cameraNumber, string cameraNameLabel)
         {
             return client.CreatePdu(PduTypesLextm.Set)
                                 .AddVariable(string.Format("{0}.{1}", (object)"1.3.6.1.4.1.1206.4.2.4.5.2.1.2", (object)cameraNumber), (object)cameraNameLabel)
@@ -146,18 +146,18 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Command
         public static bool? SetDateAndTime(this ISnmpClientLextm client, int globalTime, int controllerStandardTimeZone, int controllerLocalTime)
         {
             return client.CreatePdu(PduTypesLextm.Set)
-                                .AddVariable("1.3.6.1.4.1.1206.4.2.6.3.1", (object)globalTime)
-                                .AddVariable("1.3.6.1.4.1.1206.4.2.6.3.5", (object)controllerStandardTimeZone)
-                                .AddVariable("1.3.6.1.4.1.1206.4.2.6.3.6", (object)controllerLocalTime)
+                                .AddVariable("1.3.6.1.4.1.1206.4.2.6.3.1.0", (object)globalTime)
+                                .AddVariable("1.3.6.1.4.1.1206.4.2.6.3.5.0", (object)controllerStandardTimeZone)
+                                .AddVariable("1.3.6.1.4.1.1206.4.2.6.3.6.0", (object)controllerLocalTime)
                                 .Set();
         }
 
         public static Dictionary<string, int> GetDateAndTime(this ISnmpClientLextm client)
         {
             Dictionary<string, dynamic> result = client.CreatePdu(PduTypesLextm.Get)
-                                .AddVariable("1.3.6.1.4.1.1206.4.2.6.3.1")
-                                .AddVariable("1.3.6.1.4.1.1206.4.2.6.3.5")
-                                .AddVariable("1.3.6.1.4.1.1206.4.2.6.3.6")
+                                .AddVariable("1.3.6.1.4.1.1206.4.2.6.3.1.0")
+                                .AddVariable("1.3.6.1.4.1.1206.4.2.6.3.5.0")
+                                .AddVariable("1.3.6.1.4.1.1206.4.2.6.3.6.0")
                                 .Get();
             if (result == null)
             {
@@ -165,9 +165,9 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Command
             }
 
             Dictionary<string, int> response = new Dictionary<string, int>();
-            response.Add("globalTime", result.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.6.3.1"));
-            response.Add("controllerStandardTimeZone", result.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.6.3.5"));
-            response.Add("controllerLocalTime", result.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.6.3.6"));
+            response.Add("globalTime", result.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.6.3.1.0"));
+            response.Add("controllerStandardTimeZone", result.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.6.3.5.0"));
+            response.Add("controllerLocalTime", result.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.6.3.6.0"));
 
             return response;
         }
@@ -176,16 +176,16 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Command
         public static bool? SetDaylightSavingTimeMode(this ISnmpClientLextm client, int globalDaylightSaving)
         {
             return client.CreatePdu(PduTypesLextm.Set)
-                                .AddVariable("1.3.6.1.4.1.1206.4.2.6.3.2", (object)globalDaylightSaving)
+                                .AddVariable("1.3.6.1.4.1.1206.4.2.6.3.2.0", (object)globalDaylightSaving)
                                 .Set();
         }
 
         public static int? GetDaylightSavingTimeMode(this ISnmpClientLextm client)
         {
             return ((IReadOnlyDictionary<string, dynamic>)client.CreatePdu(PduTypesLextm.Get)
-                                .AddVariable("1.3.6.1.4.1.1206.4.2.6.3.2")
+                                .AddVariable("1.3.6.1.4.1.1206.4.2.6.3.2.0")
                                 .Get())
-                                ?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.6.3.2");
+                                ?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.6.3.2.0");
         }
     }
 }
