@@ -14,13 +14,14 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tests
             service.Drop("ConfiguratorQueue", Commands(
                 Command("read", (CommandType)93, ("sensorZoneNumber", 2)),
                 Command("write", (CommandType)145, ("sensorZoneNumber", 2), ("sensorZoneLabel", "Northbound")),
-                Command("read again", (CommandType)93, ("sensorZoneNumber", 2))));
+                Command("read again", (CommandType)93, ("sensorZoneNumber", 2)),
+                Command("daylight saving", (CommandType)36)));
 
             var responses = service.WaitFor<CommandResponseCollection>("ConfiguratorResponseQueue", m => m.Count > 0).Single().Items;
 
-            Assert.Equal(new[] { "read", "write", "read again" }, responses.Select(r => r.UId));
+            Assert.Equal(new[] { "read", "write", "read again", "daylight saving" }, responses.Select(r => r.UId));
             Assert.All(responses, r => Assert.Equal(ResponseStatusType.Executed, r.Status));
-            Assert.Equal(new object[] { "Lane 2", true, "Northbound" }, responses.Select(r => r.Parameters.Single().Value));
+            Assert.Equal(new object[] { "Lane 2", true, "Northbound", 1 }, responses.Select(r => r.Parameters.Single().Value));
         }
     }
 }

@@ -5,6 +5,7 @@ using System.Reflection;
 using Braroro.Elvovia.TC.Libs.DataModels;
 using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Abstractions.Data;
 using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Data.Models;
+using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.SnmpModels;
 using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks;
 using Lextm.SharpSnmpLib;
 using Microsoft.Extensions.DependencyInjection;
@@ -30,26 +31,31 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tests
             var unknownAsset = Command("elsewhere", CommandType.TssGetImageQuality);
             unknownAsset.AssociatedAsset = "no-such-asset";
             service.Drop("CommandQueue", Commands(unknownAsset));
-            service.Drop("CommandQueue", Commands(
+            service.Drop("CommandQueue", Commands(unknownAsset,
                 Command("set", CommandType.TssSetImageQuality, ("imageQuality", 55)),
                 Command("missing", CommandType.TssSetDisableDetection, ("cameraNumber", 1)),
                 Command("get", CommandType.TssGetImageQuality),
                 Command("configurator's", (CommandType)46),
                 Command("arming", CommandType.TssGetExternalArmingInputs),
                 Command("resync", CommandType.TssResynchronizeSamplingPeriod),
-                Command("date", CommandType.TssGetDateAndTime)));
+                Command("set date", CommandType.TssSetDateAndTime, ("globalTime", 1766000000), ("controllerStandardTimeZone", 7200), ("controllerLocalTime", 2000)),
+                Command("date", CommandType.TssGetDateAndTime),
+                Command("daylight saving", CommandType.TssGetDaylightSavingTimeMode),
+                Command("label", CommandType.TssSetCameraNameLabel, ("cameraNumber", 1), ("cameraNameLabel", "North"))));
 
             service.WaitFor<CommandResponseCollection>("CommandResponseQueue", m => m.Count > 0);
             Assert.True(ServiceHarness.Until(() => Directory.GetFiles(Path.Combine(service.Queues, "CommandQueue")).Length == 0));
             var responses = service.Read<CommandResponseCollection>("CommandResponseQueue").Single().Items;
 
-            Assert.Equal(new[] { "set", "get", "arming", "resync", "date" }, responses.Select(r => r.UId));
+            Assert.Equal(new[] { "set", "get", "arming", "resync", "set date", "date", "daylight saving", "label" }, responses.Select(r => r.UId));
             Assert.All(responses, r => Assert.Equal(ResponseStatusType.Executed, r.Status));
             Assert.Equal(55, responses[1].Parameters.Single().Value);
             Assert.Equal(new byte[] { 1, 0xFF }, responses[2].Parameters.Single().Value);
             Assert.Equal(true, responses[3].Parameters.Single().Value);
-            Assert.Equal(new Dictionary<string, int> { ["globalTime"] = 1765000000, ["controllerStandardTimeZone"] = 3600, ["controllerLocalTime"] = 1000 },
-                responses[4].Parameters.Single().Value);
+            Assert.Equal(new Dictionary<string, int> { ["globalTime"] = 1766000000, ["controllerStandardTimeZone"] = 7200, ["controllerLocalTime"] = 2000 },
+                responses[5].Parameters.Single().Value);
+            Assert.Equal(1, responses[6].Parameters.Single().Value);
+            Assert.Equal("North", service.Device["1.3.6.1.4.1.1206.4.2.4.5.2.1.2.1"].ToString());
             Assert.Equal(55, ((Integer32)service.Device["1.3.6.1.4.1.1206.4.2.4.5.7.0"]).ToInt32());
         }
 
@@ -72,6 +78,25 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tests
             Assert.Single(service.Read<CommandResponseCollection>("CommandResponseQueue"));
             Assert.Equal(new byte[] { 7 }, sent.Single().Items.Single().Parameters.Single().Value);
             Assert.Empty(stored.GetAll());
+        }
+
+        [Fact]
+        public void AnImageBuildIsStartedWithItsParametersAndWaitedForUntilTheImageIsReady()
+        {
+            const string BuildCommand = "1.3.6.1.4.1.1206.4.2.4.5.8.0", BuildStatus = "1.3.6.1.4.1.1206.4.2.4.5.9.0";
+            using var service = new ServiceHarness("--CommandTaskConfig:Enabled=true").Start();
+            service.Device[BuildStatus] = new Integer32(2); // in progress
+            service.Drop("CommandQueue", Commands(Command("image", CommandType.TssSetBuildImageParameter, ("sensorZoneNumber", 2),
+                ("values", new ImageData { ImageZoneNumber = 2, ImageType = 1, ImageOverlayType = 1, ImageFormat = 1, ImageQuality = 60 }))));
+
+            Assert.True(ServiceHarness.Until(() => ((Integer32)service.Device[BuildCommand]).ToInt32() == 1), "the build was not started");
+            System.Threading.Thread.Sleep(1000); // the build goes on for a while
+            service.Device[BuildStatus] = new Integer32(3);
+            var response = service.WaitFor<CommandResponseCollection>("CommandResponseQueue", m => m.Count > 0).Single().Items.Single();
+
+            Assert.Equal((ResponseStatusType.Executed, (object)3), (response.Status, response.Parameters.Single().Value));
+            Assert.Equal(new[] { 1, 2, 60 }, new[] { BuildCommand, "1.3.6.1.4.1.1206.4.2.4.5.3.0", "1.3.6.1.4.1.1206.4.2.4.5.7.0" }
+                .Select(oid => ((Integer32)service.Device[oid]).ToInt32()));
         }
 
         [Theory]

@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Braroro.Elvovia.TC.Libs.DataModels;
+using Braroro.Elvovia.TC.Omnia.AlarmManagerClient;
+using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Config;
 using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Abstractions.Data;
 using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Data.Models;
 using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.WorkerCache;
@@ -28,6 +31,37 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tests
             Assert.Equal(15.5, zone.GetOccupancy());
             Assert.Equal(82.67, zone.GetAvgSpeed()); // (80 km/h * 10 + 88 km/h * 5) / 15
             Assert.Null(new[] { Entry(0, 0, 500), Entry(-1, 0, 600) }.GetAvgSpeed());
+        }
+
+        /// <summary>An alarm manager during whose merge another task caches an alarm.</summary>
+        private sealed class AlarmCachedDuringMerge : IAlarmManagerClient
+        {
+            public List<List<Alarm>> Merged { get; } = new List<List<Alarm>>();
+
+            public Action During { get; set; }
+
+            public void Merge(IEnumerable<Alarm> alarms, string queue)
+            {
+                Merged.Add(alarms.ToList());
+                During?.Invoke();
+                During = null;
+            }
+
+            public IEnumerable<Alarm> GetAlarmsToCloseCurrentOpenedAlarms(string assetUid, DateTime time) => new List<Alarm>();
+        }
+
+        [Fact]
+        public void AnAlarmCachedWhileAFlushMergesGoesOutWithTheNextFlush()
+        {
+            var manager = new AlarmCachedDuringMerge();
+            var cache = new AlarmCache(new AlarmTaskConfig { AlarmQueue = "AlarmQueue" }, manager);
+            cache.SetAlarm(new Alarm { Uid = "first" });
+            manager.During = () => cache.SetAlarm(new Alarm { Uid = "meanwhile" });
+
+            cache.Flush();
+            cache.Flush();
+
+            Assert.Equal(new[] { "first", "meanwhile" }, manager.Merged.Select(m => m.Single().Uid));
         }
 
         [Fact]
@@ -114,6 +148,36 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tests
                 Assert.NotEqual(TimeSpan.Zero, TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now));
 #pragma warning restore CS0618
                 Assert.Equal(new[] { true, false, true, true, false, true }, sent);
+            }
+            finally
+            {
+                UseTimeZone(zone);
+            }
+        }
+
+        [Fact]
+        public void CollectionSendsTheSampleTimeInUtcAndDiscardsADeviceTimeOutsideTheWindow()
+        {
+            var zone = Environment.GetEnvironmentVariable("TZ");
+            UseTimeZone("Europe/Madrid");
+            try
+            {
+                using (var service = new ServiceHarness("--CollectDataFromTssTaskConfig:Enabled=true").Start())
+                {
+                    var sent = service.WaitFor<MeasurementCollection>("OutcomingQueueLive", m => m.Count > 0);
+                    Assert.InRange(sent[0].Items[0].MeasurementTime, DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow);
+                }
+                using (var service = new ServiceHarness("--CollectDataFromTssTaskConfig:Enabled=true", "--CollectDataFromTssTaskConfig:UseServerTime=false").Start())
+                {
+                    Thread.Sleep(3000); // three ticks of the device's samples of a year ago
+                    Assert.Empty(service.Read<MeasurementCollection>("OutcomingQueueLive"));
+                    var deviceClock = (int)new DateTimeOffset(DateTime.Now.Ticks, TimeSpan.Zero).ToUnixTimeSeconds(); // the device keeps local time
+                    foreach (var sample in new[] { "1.1.1", "1.1.2", "2.1.1", "2.1.2" })
+                        service.Device["1.3.6.1.4.1.1206.4.2.4.3.4.1.3." + sample] = new Integer32(deviceClock);
+
+                    var sent = service.WaitFor<MeasurementCollection>("OutcomingQueueLive", m => m.Count > 0);
+                    Assert.InRange(sent[0].Items[0].MeasurementTime, DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow);
+                }
             }
             finally
             {
