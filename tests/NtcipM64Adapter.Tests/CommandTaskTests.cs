@@ -30,7 +30,6 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tests
             service.Device[ArmingInputs] = new OctetString(new byte[] { 1, 0xFF });
             var unknownAsset = Command("elsewhere", CommandType.TssGetImageQuality);
             unknownAsset.AssociatedAsset = "no-such-asset";
-            service.Drop("CommandQueue", Commands(unknownAsset));
             service.Drop("CommandQueue", Commands(unknownAsset,
                 Command("set", CommandType.TssSetImageQuality, ("imageQuality", 55)),
                 Command("missing", CommandType.TssSetDisableDetection, ("cameraNumber", 1)),
