@@ -1,6 +1,6 @@
 namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter
 {
-    internal static class SystemSenzorStatusExtensions
+    internal static class SystemSensorStatusExtensions
     {
         public static string GetDescription(this SystemSensorStatus status)
         {

@@ -17,7 +17,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks.Loggic;
+using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks.Logic;
 
 namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks
 {

@@ -14,7 +14,7 @@ using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Config;
 using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Data.Models;
 using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp;
 using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.SnmpModels;
-using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks.Loggic;
+using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks.Logic;
 using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.WorkerCache;
 using System;
 using System.Collections.Generic;

@@ -9,7 +9,7 @@ using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Abstractions.Data;
 using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Config;
 using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Data.Models;
 using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp;
-using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks.Loggic;
+using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks.Logic;
 using System;
 using System.Collections.Generic;
 using System.Threading;

@@ -3,7 +3,7 @@ using System.Collections.Concurrent;
 using Braroro.Elvovia.TC.Libs.Abstractions;
 using Braroro.Elvovia.TC.Libs.Abstractions.Extensions;
 using Braroro.Elvovia.TC.Libs.Abstractions.Logging;
-using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks.Loggic;
+using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks.Logic;
 
 namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.WorkerCache
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using Braroro.Elvovia.TC.Libs.DataModels;
 using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Data;
 using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Data.Models;
-using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks.Loggic;
+using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks.Logic;
 using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.Configuration;
 using Xunit;

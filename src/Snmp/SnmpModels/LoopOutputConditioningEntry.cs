@@ -2,7 +2,7 @@ using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp;
 
 namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.SnmpModels
 {
-    public class LoopOutputConditionigEntry
+    public class LoopOutputConditioningEntry
     {
         public int SensorZoneNumber { get; set; }
         public int ZoneOutputMode { get; set; }

@@ -5,7 +5,7 @@ using Braroro.Elvovia.TC.Libs.Abstractions.Lextm.SharpSnmpLib.SnmpClient;
 using Braroro.Elvovia.TC.Libs.DataModels;
 using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Config;
 
-namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks.Loggic
+namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks.Logic
 {
 	internal static class AssetExtensions
 	{

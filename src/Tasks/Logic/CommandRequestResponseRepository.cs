@@ -5,7 +5,7 @@ using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Utility;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks.Loggic
+namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks.Logic
 {
     static class CommandResponseExtensions
     {

@@ -5,7 +5,7 @@ using Braroro.Elvovia.TC.Libs.DataModels;
 using Braroro.Elvovia.TC.Libs.StatusMap;
 using Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Config;
 
-namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks.Loggic
+namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks.Logic
 {
     static class StatusMapExtensions
     {
