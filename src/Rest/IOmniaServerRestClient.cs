@@ -7,6 +7,6 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Rest
 {
     public interface IOmniaServerRestClient
     {
-        Task PostAlarmAsync(string assset, AssetType type, List<Alarm> alarms);
+        Task PostAlarmAsync(string asset, AssetType type, List<Alarm> alarms);
     }
 }

@@ -21,9 +21,9 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Rest
         }
 
         /// <summary>Posts the alarms of an asset as JSON to OmniaRestEndpoint; throws when the server refuses them.</summary>
-        public async Task PostAlarmAsync(string assset, AssetType type, List<Alarm> alarms)
+        public async Task PostAlarmAsync(string asset, AssetType type, List<Alarm> alarms)
         {
-            var body = JsonConvert.SerializeObject(new AlarmPost { Asset = assset, Type = type, Alarms = alarms });
+            var body = JsonConvert.SerializeObject(new AlarmPost { Asset = asset, Type = type, Alarms = alarms });
             using var content = new StringContent(body, Encoding.UTF8, "application/json");
             using var response = await HttpClient.PostAsync(config.OmniaRestEndpoint, content);
             response.EnsureSuccessStatusCode();

@@ -59,12 +59,12 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks
 
         protected override void OnTimerElapsed(object? state)
         {
-            var detectionsUnits = statusMap.GetNtcip1209DetectionUnits(connectionConfig);
+            var detectionUnits = statusMap.GetNtcip1209DetectionUnits(connectionConfig);
 
             var newDetectors = new ConcurrentBag<Asset>();
             var toRemoveDetectors = new ConcurrentBag<Asset>();
 
-            Parallel.ForEach(detectionsUnits.Where(du =>
+            Parallel.ForEach(detectionUnits.Where(du =>
                     config.TestAssetID == null || config.TestAssetID.Contains(du.detectionUnit.Id)),
                 asset =>
                 {

@@ -190,50 +190,50 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks
 
                     foreach (var sampleDataEntry in sampleData)
                     {
-                        var MeasurementClassificationTypeId = 0;
-                        var Id = string.Empty;
+                        var measurementClassificationTypeId = 0;
+                        var classificationUid = string.Empty;
                         switch (sampleDataEntry.ZoneClass)
                         {
                             case 1:
-                                MeasurementClassificationTypeId = 1;
-                                Id = "c8dc858b-fcb4-4ea9-8c3d-37ec17fcdc17";
+                                measurementClassificationTypeId = 1;
+                                classificationUid = "c8dc858b-fcb4-4ea9-8c3d-37ec17fcdc17";
                                 break;
                             case 2:
-                                MeasurementClassificationTypeId = 2;
-                                Id = "b99f22bf-dff2-4615-a8f0-553c378b928c";
+                                measurementClassificationTypeId = 2;
+                                classificationUid = "b99f22bf-dff2-4615-a8f0-553c378b928c";
                                 break;
                             case 3:
-                                MeasurementClassificationTypeId = 3;
-                                Id = "e0740b6e-6169-4d28-a0d2-f221943d4ad8";
+                                measurementClassificationTypeId = 3;
+                                classificationUid = "e0740b6e-6169-4d28-a0d2-f221943d4ad8";
                                 break;
                             case 4:
-                                MeasurementClassificationTypeId = 4;
-                                Id = "5dc32ac8-cc4a-4466-b390-e57e459b44e3";
+                                measurementClassificationTypeId = 4;
+                                classificationUid = "5dc32ac8-cc4a-4466-b390-e57e459b44e3";
                                 break;
                             case 5:
-                                MeasurementClassificationTypeId = 5;
-                                Id = "bd981e66-4ec3-4a97-b680-f2afac70b8d0";
+                                measurementClassificationTypeId = 5;
+                                classificationUid = "bd981e66-4ec3-4a97-b680-f2afac70b8d0";
                                 break;
                             case 6:
-                                MeasurementClassificationTypeId = 6;
-                                Id = "163ad3c5-e4fc-49e0-b54a-4a974169803f";
+                                measurementClassificationTypeId = 6;
+                                classificationUid = "163ad3c5-e4fc-49e0-b54a-4a974169803f";
                                 break;
                             case 7:
-                                MeasurementClassificationTypeId = 7;
-                                Id = "c19ee030-294a-4b4e-aa52-67fdfc1cee7a";
+                                measurementClassificationTypeId = 7;
+                                classificationUid = "c19ee030-294a-4b4e-aa52-67fdfc1cee7a";
                                 break;
                             case 8:
-                                MeasurementClassificationTypeId = 8;
-                                Id = "76106cf6-e284-46ab-a602-9bc78dee16da";
+                                measurementClassificationTypeId = 8;
+                                classificationUid = "76106cf6-e284-46ab-a602-9bc78dee16da";
                                 break;
 
                             default:
-                                MeasurementClassificationTypeId = 0;
+                                measurementClassificationTypeId = 0;
                                 break;
                         }
-                        var sampleDataEntry1 = sampleData.Where(x => x.ZoneClass == MeasurementClassificationTypeId).FirstOrDefault();
+                        var zoneClassEntry = sampleData.Where(x => x.ZoneClass == measurementClassificationTypeId).FirstOrDefault();
 
-                        classifications.Add(sampleDataEntry1.ToMeasurementClassification(Id, dateSample, sensor.Period));
+                        classifications.Add(zoneClassEntry.ToMeasurementClassification(classificationUid, dateSample, sensor.Period));
 
                     }
 

@@ -134,8 +134,8 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks
 
         private void TryToSend(object sender)
         {
-            bool lockAdquire = Monitor.TryEnter(locker);
-            if (!lockAdquire)
+            bool lockAcquired = Monitor.TryEnter(locker);
+            if (!lockAcquired)
             {
                 return;
             }

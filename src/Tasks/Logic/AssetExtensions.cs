@@ -49,7 +49,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks.Logic
 
 		public static Asset CreateDetector(
 			this Asset detectionUnit,
-			int count,
+			int sensorZoneCode,
 			string systemUid,
 			int detectorTypeId)
 		{
@@ -58,8 +58,8 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks.Logic
 				LastUpdate = Libs.Abstractions.Clock.Now,
 				Uid = Libs.Abstractions.UidGenerator.New,
 				SystemUid = systemUid,
-				Code = count.ToString(),
-				ExternalId = detectionUnit.ExternalId + "-" + count.ToString(),
+				Code = sensorZoneCode.ToString(),
+				ExternalId = detectionUnit.ExternalId + "-" + sensorZoneCode.ToString(),
 				Type = Libs.DataModels.AssetType.Detector,
 				Category = Libs.DataModels.AssetCategoryType.Field,
 				Description = string.Empty,
@@ -67,13 +67,13 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks.Logic
 				Parameters = new List<AssetParameter>
 				{
 					new AssetParameter("DetectionUnitId", detectionUnit.Id),
-					new AssetParameter("ProgressId", count),
+					new AssetParameter("ProgressId", sensorZoneCode),
 				},
 				Id = 0,
 			};
 		}
 
-		public static Asset RemoveDetector(this Asset serverDetector, int detectionUnit)
+		public static Asset RemoveDetector(this Asset serverDetector, int detectionUnitId)
 		{
 			return new Asset
 			{
@@ -87,7 +87,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks.Logic
 				Id = serverDetector.Id,
 				Parameters = new List<AssetParameter>
 				{
-					new AssetParameter("DetectionUnitId", detectionUnit),
+					new AssetParameter("DetectionUnitId", detectionUnitId),
 				},
 			};
 		}

@@ -9,34 +9,34 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks.Logic
 {
     static class DataModelExtensions
     {
-        public static MeasurementCollection ToMeasurements(this IEnumerable<MeasurementDb> mesurementDbList)
+        public static MeasurementCollection ToMeasurements(this IEnumerable<MeasurementDb> measurementDbList)
         {
             MeasurementCollection mc = new MeasurementCollection
             {
                 Items = new List<Measurement>()
             };
             
-            foreach (var mesurementDb in mesurementDbList)
+            foreach (var measurementDb in measurementDbList)
             {
                 Measurement measurement = new Measurement()
                 {
-                    AssociatedAsset = mesurementDb.AssociatedAsset,
-                    MeasurementTime = mesurementDb.MeasurementTime,
-                    Type = mesurementDb.MeasurementType,
+                    AssociatedAsset = measurementDb.AssociatedAsset,
+                    MeasurementTime = measurementDb.MeasurementTime,
+                    Type = measurementDb.MeasurementType,
                     Classifications = new List<MeasurementClassificationData>()
                 };
 
-                foreach (var measurementCollectionDb in mesurementDb.MeasurementClassificationsData)
+                foreach (var classificationDb in measurementDb.MeasurementClassificationsData)
                 {
                     measurement.Classifications.Add(new MeasurementClassificationData()
                     {
-                        UId = measurementCollectionDb.Uid,
+                        UId = classificationDb.Uid,
                         Samples = new List<Sample>()
                     });
 
-                    foreach (var sample in measurementCollectionDb.Samples)
+                    foreach (var sample in classificationDb.Samples)
                     {
-                        measurement.Classifications.Where(measureClass => measureClass.UId == measurementCollectionDb.Uid).First().Samples.Add(new Sample()
+                        measurement.Classifications.Where(measureClass => measureClass.UId == classificationDb.Uid).First().Samples.Add(new Sample()
                         {
                             Accuracy = sample.Accuracy,
                             SampleTime = sample.SampleTime,
@@ -62,10 +62,10 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks.Logic
 
         public static MeasurementDb[] ToMeasurementDb(this IEnumerable<Measurement> measurements)
         {
-            List<MeasurementDb> mesurementDbList = new List<MeasurementDb>();
+            List<MeasurementDb> measurementDbList = new List<MeasurementDb>();
             foreach (var measurement in measurements)
             {
-                MeasurementDb mesurementDb = new MeasurementDb()
+                MeasurementDb measurementDb = new MeasurementDb()
                 {
                     AssociatedAsset = measurement.AssociatedAsset,
                     MeasurementTime = measurement.MeasurementTime,
@@ -75,7 +75,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks.Logic
 
                 foreach (var classifiedMeasurement in !measurement.Classifications.IsNullOrEmpty() ? measurement.Classifications : new List<MeasurementClassificationData> { new MeasurementClassificationData { Samples = measurement.Samples } })
                 {
-                    mesurementDb.MeasurementClassificationsData.Add(new MeasurementClassificationDataDb()
+                    measurementDb.MeasurementClassificationsData.Add(new MeasurementClassificationDataDb()
                     {
                         Uid = classifiedMeasurement.UId,
                         Samples = new List<SampleDb>()
@@ -83,7 +83,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks.Logic
 
                     foreach (var sample in classifiedMeasurement.Samples)
                     {
-                        mesurementDb.MeasurementClassificationsData.
+                        measurementDb.MeasurementClassificationsData.
                             Where(measureClass => measureClass.Uid == classifiedMeasurement.UId).First().Samples.Add(new SampleDb()
                             {
                                 SampleTime = sample.SampleTime,
@@ -95,9 +95,9 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks.Logic
                             }); 
                     }
                 }
-                mesurementDbList.Add(mesurementDb);
+                measurementDbList.Add(measurementDb);
             }
-            return mesurementDbList.ToArray();
+            return measurementDbList.ToArray();
         }
 
         public static DateTime UnixSecondsToDateTime(int timestamp, bool local = false)

@@ -28,7 +28,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks.Logic
         {
             var detectors = statusMap.Asset.GetAll(AssetType.NTCIP1209Detector);
             return detectionUnits
-                .ToDictionary(a => a.Uid, _ => detectors.Where(x => x.IsDetectionUnit(_.Id)).ToList());
+                .ToDictionary(a => a.Uid, unit => detectors.Where(x => x.IsDetectionUnit(unit.Id)).ToList());
         }
     }
 }
