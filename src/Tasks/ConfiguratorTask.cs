@@ -399,7 +399,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks
                     result = snmpClient.GetOutputModeStatus((int)param1.Value);
                     return (NewResponse("TssGetOutputModeStatus", result));
                 default:
-                    return default((ResponseStatusType status, Parameter responseParameter));
+                    return default;
             }
         }
     }

@@ -234,7 +234,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Tasks
 		private void CloseAllDiagnosticAlarmsDifferentThanCurrent(Asset device, SystemSensorStatus deviceStatus)
 		{
 			var ongoingAlarms = this.alarmManagerClient.GetAlarmsToCloseCurrentOpenedAlarms(device.Uid, Clock.Now)
-				.Where((Alarm x) => x.Code == DIAGNOSTIC_ALARM_CODE && (x.Parameters == null || !x.Parameters.Any((Parameter p) => p.Key.Equals(DIAGNOSTIC_ALARM_DETAILS)) || !x.Parameters.First((Parameter p) => p.Key.Equals(DIAGNOSTIC_ALARM_DETAILS)).Value.Equals(deviceStatus.ToString())));
+				.Where(x => x.Code == DIAGNOSTIC_ALARM_CODE && (x.Parameters == null || !x.Parameters.Any(p => p.Key.Equals(DIAGNOSTIC_ALARM_DETAILS)) || !x.Parameters.First(p => p.Key.Equals(DIAGNOSTIC_ALARM_DETAILS)).Value.Equals(deviceStatus.ToString())));
 			if (ongoingAlarms.Any())
 			{
 				this.alarmCache.SetAlarms(ongoingAlarms);

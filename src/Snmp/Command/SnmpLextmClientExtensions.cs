@@ -14,14 +14,14 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Command
         public static bool? SetDisableDetection(this ISnmpClientLextm client, int cameraNumber, int cameraDetectionState)
         {
             return client.CreatePdu(PduTypesLextm.Set)
-                                .AddVariable(string.Format("{0}.{1}", (object)"1.3.6.1.4.1.1206.4.2.4.5.2.1.4", (object)cameraNumber), (object)cameraDetectionState)
+                                .AddVariable(string.Format("{0}.{1}", "1.3.6.1.4.1.1206.4.2.4.5.2.1.4", cameraNumber), cameraDetectionState)
                                 .Set();
         }
 
         public static int? GetDisableDetection(this ISnmpClientLextm client, int cameraNumber)
         {
             return client.CreatePdu(PduTypesLextm.Get)
-                                .AddVariable(string.Format("{0}.{1}", (object)"1.3.6.1.4.1.1206.4.2.4.5.2.1.4", (object)cameraNumber))
+                                .AddVariable(string.Format("{0}.{1}", "1.3.6.1.4.1.1206.4.2.4.5.2.1.4", cameraNumber))
                                 .Get()
                                 ?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.5.2.1.4");
         }
@@ -29,7 +29,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Command
         public static int? GetBaselineImageStatus(this ISnmpClientLextm client, int cameraNumber)
         {
             return client.CreatePdu(PduTypesLextm.Get)
-                                .AddVariable(string.Format("{0}.{1}", (object)"1.3.6.1.4.1.1206.4.2.4.5.2.1.6", (object)cameraNumber))
+                                .AddVariable(string.Format("{0}.{1}", "1.3.6.1.4.1.1206.4.2.4.5.2.1.6", cameraNumber))
                                 .Get()
                                 ?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.5.2.1.6");
         }
@@ -37,7 +37,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Command
         public static string GetCameraImageFormatsSupported(this ISnmpClientLextm client, int cameraNumber)
         {
             return client.CreatePdu(PduTypesLextm.Get)
-                                .AddVariable(string.Format("{0}.{1}", (object)"1.3.6.1.4.1.1206.4.2.4.5.2.1.8", (object)cameraNumber))
+                                .AddVariable(string.Format("{0}.{1}", "1.3.6.1.4.1.1206.4.2.4.5.2.1.8", cameraNumber))
                                 .Get()
                                 ?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.5.2.1.8");
         }
@@ -45,7 +45,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Command
         public static string GetCameraNameLabel(this ISnmpClientLextm client, int cameraNumber)
         {
             return client.CreatePdu(PduTypesLextm.Get)
-                                .AddVariable(string.Format("{0}.{1}", (object)"1.3.6.1.4.1.1206.4.2.4.5.2.1.2", (object)cameraNumber))
+                                .AddVariable(string.Format("{0}.{1}", "1.3.6.1.4.1.1206.4.2.4.5.2.1.2", cameraNumber))
                                 .Get()
                                 ?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.5.2.1.2");
         }
@@ -53,7 +53,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Command
         public static bool? SetCameraNameLabel(this ISnmpClientLextm client, int cameraNumber, string cameraNameLabel)
         {
             return client.CreatePdu(PduTypesLextm.Set)
-                                .AddVariable(string.Format("{0}.{1}", (object)"1.3.6.1.4.1.1206.4.2.4.5.2.1.2", (object)cameraNumber), (object)cameraNameLabel)
+                                .AddVariable(string.Format("{0}.{1}", "1.3.6.1.4.1.1206.4.2.4.5.2.1.2", cameraNumber), cameraNameLabel)
                                 .Set();
         }
 
@@ -69,7 +69,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Command
         public static bool? SetImageZoneNumber(this ISnmpClientLextm client, int imageZoneNumber)
         {
             return client.CreatePdu(PduTypesLextm.Set)
-                                .AddVariable("1.3.6.1.4.1.1206.4.2.4.5.3.0", (object)imageZoneNumber)
+                                .AddVariable("1.3.6.1.4.1.1206.4.2.4.5.3.0", imageZoneNumber)
                                 .Set();
         }
         
@@ -84,7 +84,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Command
         public static bool? SetImageType(this ISnmpClientLextm client, int imageType)
         {
             return client.CreatePdu(PduTypesLextm.Set)
-                                .AddVariable("1.3.6.1.4.1.1206.4.2.4.5.4.0", (object)imageType)
+                                .AddVariable("1.3.6.1.4.1.1206.4.2.4.5.4.0", imageType)
                                 .Set();
         }
 
@@ -99,7 +99,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Command
         public static bool? SetImageOverlayType(this ISnmpClientLextm client, int imageOverlayType)
         {
             return client.CreatePdu(PduTypesLextm.Set)
-                                .AddVariable("1.3.6.1.4.1.1206.4.2.4.5.5.0", (object)imageOverlayType)
+                                .AddVariable("1.3.6.1.4.1.1206.4.2.4.5.5.0", imageOverlayType)
                                 .Set();
         }
 
@@ -115,7 +115,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Command
         public static bool? SetImageQuality(this ISnmpClientLextm client, int imageQuality)
         {
             return client.CreatePdu(PduTypesLextm.Set)
-                                .AddVariable("1.3.6.1.4.1.1206.4.2.4.5.7.0", (object)imageQuality)
+                                .AddVariable("1.3.6.1.4.1.1206.4.2.4.5.7.0", imageQuality)
                                 .Set();
         }
 
@@ -131,7 +131,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Command
         public static bool? SetCameraImageFormat(this ISnmpClientLextm client, int imageFormat)
         {
             return client.CreatePdu(PduTypesLextm.Set)
-                                .AddVariable("1.3.6.1.4.1.1206.4.2.4.5.6.0", (object)imageFormat)
+                                .AddVariable("1.3.6.1.4.1.1206.4.2.4.5.6.0", imageFormat)
                                 .Set();
         }
 
@@ -146,9 +146,9 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Command
         public static bool? SetDateAndTime(this ISnmpClientLextm client, int globalTime, int controllerStandardTimeZone, int controllerLocalTime)
         {
             return client.CreatePdu(PduTypesLextm.Set)
-                                .AddVariable("1.3.6.1.4.1.1206.4.2.6.3.1.0", (object)globalTime)
-                                .AddVariable("1.3.6.1.4.1.1206.4.2.6.3.5.0", (object)controllerStandardTimeZone)
-                                .AddVariable("1.3.6.1.4.1.1206.4.2.6.3.6.0", (object)controllerLocalTime)
+                                .AddVariable("1.3.6.1.4.1.1206.4.2.6.3.1.0", globalTime)
+                                .AddVariable("1.3.6.1.4.1.1206.4.2.6.3.5.0", controllerStandardTimeZone)
+                                .AddVariable("1.3.6.1.4.1.1206.4.2.6.3.6.0", controllerLocalTime)
                                 .Set();
         }
 
@@ -176,15 +176,15 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Command
         public static bool? SetDaylightSavingTimeMode(this ISnmpClientLextm client, int globalDaylightSaving)
         {
             return client.CreatePdu(PduTypesLextm.Set)
-                                .AddVariable("1.3.6.1.4.1.1206.4.2.6.3.2.0", (object)globalDaylightSaving)
+                                .AddVariable("1.3.6.1.4.1.1206.4.2.6.3.2.0", globalDaylightSaving)
                                 .Set();
         }
 
         public static int? GetDaylightSavingTimeMode(this ISnmpClientLextm client)
         {
-            return ((IReadOnlyDictionary<string, dynamic>)client.CreatePdu(PduTypesLextm.Get)
+            return client.CreatePdu(PduTypesLextm.Get)
                                 .AddVariable("1.3.6.1.4.1.1206.4.2.6.3.2.0")
-                                .Get())
+                                .Get()
                                 ?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.6.3.2.0");
         }
     }
