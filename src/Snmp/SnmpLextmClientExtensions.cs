@@ -48,23 +48,22 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp
         /// <returns>The <see cref="SystemSensorStatus"/> of the system. Returns <see cref="SystemSensorStatus.NotReachable"/> if the status cannot be retrieved or is not in the expected range.</returns>
         public static SystemSensorStatus GetSystemStatus(this ISnmpClientLextm client)
         {
-            var oid = "1.3.6.1.4.1.1206.4.2.4.1.2.0";
 
             try
             {
-                Logger.Info($"Sending SNMP GET for OID: {oid}");
+                Logger.Info($"Sending SNMP GET for OID: {SensorState}");
 
                 var result = Messenger.Get(
                     VersionCode.V1,
                     new IPEndPoint(IPAddress.Parse(client.GetHost()), client.GetPort()),
                     new OctetString(client.GetCommunity()),
-                    new List<Variable> { new Variable(new ObjectIdentifier(oid)) },
+                    new List<Variable> { new Variable(new ObjectIdentifier(SensorState)) },
                     client.GetTimeout());
 
                 if (result != null && result.Count > 0)
                 {
                     var snmpData = result[0].Data;
-                    Logger.Info($"Received value for OID {oid}: {snmpData}");
+                    Logger.Info($"Received value for OID {SensorState}: {snmpData}");
 
                     if (snmpData is Integer32 intValue)
                     {
@@ -79,12 +78,12 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp
                             return (SystemSensorStatus)parsedInt;
                         }
 
-                        Logger.Warn($"Received string value for OID {oid} that couldn't be converted to int: {octetStringValue}");
+                        Logger.Warn($"Received string value for OID {SensorState} that couldn't be converted to int: {octetStringValue}");
                     }
                 }
                 else
                 {
-                    Logger.Info($"No result received for OID {oid}");
+                    Logger.Info($"No result received for OID {SensorState}");
                 }
 
                 // Return a default value if nothing valid was retrieved
@@ -92,7 +91,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp
             }
             catch (Exception ex)
             {
-                Logger.Warn($"Error while retrieving OID {oid}: {ex.Message}");
+                Logger.Warn($"Error while retrieving OID {SensorState}: {ex.Message}");
                 return SystemSensorStatus.NotReachable;
             }
         }
@@ -112,13 +111,12 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp
             try
             {
                 // Get timeout
-                var getTimeoutOid = "1.3.6.1.4.1.1206.4.2.6.3.6";
-                Logger.Info($"Sending SNMP GET for OID: {getTimeoutOid}");
+                Logger.Info($"Sending SNMP GET for OID: {TestAndConfigToUse}");
                 var getTimeoutResult = Messenger.Get(
                     VersionCode.V1,
                     new IPEndPoint(IPAddress.Parse(client.GetHost()), client.GetPort()),
                     new OctetString(client.GetCommunity()),
-                    new List<Variable> { new Variable(new ObjectIdentifier(getTimeoutOid)) },
+                    new List<Variable> { new Variable(new ObjectIdentifier(TestAndConfigToUse)) },
                     client.GetTimeout());
                 TimeTicks timeoutValue = null;
                 if (getTimeoutResult != null)
@@ -126,24 +124,23 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp
                     timeoutValue = getTimeoutResult[0].Data as TimeTicks;
                     if (timeoutValue != null)
                     {
-                        Logger.Info($"Received value for OID {getTimeoutOid}: {timeoutValue.ToTimeSpan().Seconds} seconds");
+                        Logger.Info($"Received value for OID {TestAndConfigToUse}: {timeoutValue.ToTimeSpan().Seconds} seconds");
                     }
                 }
                 if (timeoutValue == null)
                 {
-                    Logger.Info($"Failed to retrieve value for OID {getTimeoutOid}");
+                    Logger.Info($"Failed to retrieve value for OID {TestAndConfigToUse}");
                     return null;
                 }
                 var timeout = (int)timeoutValue.ToTimeSpan().TotalSeconds;
 
                 // Get SensorState
-                var sensorStateOid = "1.3.6.1.4.1.1206.4.2.4.1.2.0";
-                Logger.Info($"Sending SNMP GET for OID: {sensorStateOid}");
+                Logger.Info($"Sending SNMP GET for OID: {SensorState}");
                 var getSensorStateResult = Messenger.Get(
                     VersionCode.V1,
                     new IPEndPoint(IPAddress.Parse(client.GetHost()), client.GetPort()),
                     new OctetString(client.GetCommunity()),
-                    new List<Variable> { new Variable(new ObjectIdentifier(sensorStateOid)) },
+                    new List<Variable> { new Variable(new ObjectIdentifier(SensorState)) },
                     client.GetTimeout());
                 Integer32 sensorStateValue = null;
                 if (getSensorStateResult != null)
@@ -151,12 +148,12 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp
                     sensorStateValue = getSensorStateResult[0].Data as Integer32;
                     if (sensorStateValue != null)
                     {
-                        Logger.Info($"Received value for OID {sensorStateOid}: {sensorStateValue.ToInt32()}");
+                        Logger.Info($"Received value for OID {SensorState}: {sensorStateValue.ToInt32()}");
                     }
                 }
                 if (sensorStateValue == null)
                 {
-                    Logger.Info($"Failed to retrieve value for OID {sensorStateOid}");
+                    Logger.Info($"Failed to retrieve value for OID {SensorState}");
                     return null;
                 }
 
@@ -167,40 +164,38 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp
                 }
 
                 // Set SensorSystemReset
-                var sensorSystemResetOid = "1.3.6.1.4.1.1206.4.2.4.1.1.0";
-                Logger.Info($"Sending SNMP SET for OID: {sensorSystemResetOid} with value: {sensorSystemReset}");
+                Logger.Info($"Sending SNMP SET for OID: {SensorSetStatus} with value: {sensorSystemReset}");
                 var setResult = Messenger.Set(
                     VersionCode.V1,
                     new IPEndPoint(IPAddress.Parse(client.GetHost()), client.GetPort()),
                     new OctetString(client.GetCommunity()),
-                    new List<Variable> { new Variable(new ObjectIdentifier(sensorSystemResetOid), new Integer32(sensorSystemReset)) },
+                    new List<Variable> { new Variable(new ObjectIdentifier(SensorSetStatus), new Integer32(sensorSystemReset)) },
                     client.GetTimeout());
                 if (setResult == null)
                 {
-                    Logger.Info($"Failed to set value for OID {sensorSystemResetOid}");
+                    Logger.Info($"Failed to set value for OID {SensorSetStatus}");
                     return null;
                 }
 
                 do
                 {
                     // Fetch value of OID 1.3.6.1.4.1.1206.4.2.4.1.2.0
-                    sensorStateOid = "1.3.6.1.4.1.1206.4.2.4.1.2.0";
-                    Logger.Info($"Sending SNMP GET (loop) for OID: {sensorStateOid}");
+                    Logger.Info($"Sending SNMP GET (loop) for OID: {SensorState}");
                     var getSensorStateLoopResult = Messenger.Get(
                         VersionCode.V1,
                         new IPEndPoint(IPAddress.Parse(client.GetHost()), client.GetPort()),
                         new OctetString(client.GetCommunity()),
-                        new List<Variable> { new Variable(new ObjectIdentifier(sensorStateOid)) },
+                        new List<Variable> { new Variable(new ObjectIdentifier(SensorState)) },
                         client.GetTimeout());
                     if (getSensorStateLoopResult == null)
                     {
-                        Logger.Info($"Failed to retrieve value for OID {sensorStateOid} in loop");
+                        Logger.Info($"Failed to retrieve value for OID {SensorState} in loop");
                         return null;
                     }
                     var getSensorStateLoopValue = getSensorStateLoopResult[0].Data as Integer32;
                     if (getSensorStateLoopValue != null)
                     {
-                        Logger.Info($"Received value for OID {sensorStateOid} in loop: {getSensorStateLoopValue.ToInt32()}");
+                        Logger.Info($"Received value for OID {SensorState} in loop: {getSensorStateLoopValue.ToInt32()}");
                         if (getSensorStateLoopValue.ToInt32() == 2)
                         {
                             return true;
@@ -445,28 +440,27 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp
         {
             try
             {
-                var oidSensorState = SensorState;
-                Logger.Info($"Requesting OID {oidSensorState}");
+                Logger.Info($"Requesting OID {SensorState}");
                 var response = Messenger.Get(
                     VersionCode.V1,
                     new IPEndPoint(IPAddress.Parse(client.GetHost()), client.GetPort()),
                     new OctetString(client.GetCommunity()),
-                    new List<Variable> { new Variable(new ObjectIdentifier(oidSensorState)) },
+                    new List<Variable> { new Variable(new ObjectIdentifier(SensorState)) },
                     client.GetTimeout());
 
                 if (response == null)
                 {
-                    Logger.Warn($"No response for OID {oidSensorState}");
+                    Logger.Warn($"No response for OID {SensorState}");
                     return null;
                 }
 
                 if (!(response[0].Data is Integer32 valueInt))
                 {
-                    Logger.Warn($"Unexpected data type for OID {oidSensorState}");
+                    Logger.Warn($"Unexpected data type for OID {SensorState}");
                     return null;
                 }
 
-                Logger.Info($"Received value for OID {oidSensorState}: {valueInt.ToInt32()}");
+                Logger.Info($"Received value for OID {SensorState}: {valueInt.ToInt32()}");
 
                 const int configPendingState = 6;
                 const int buildingImageState = 5;
@@ -475,15 +469,14 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp
 
                 if (valueInt.ToInt32() == configPendingState)
                 {
-                    Logger.Info($"Abort process for OID {oidSensorState}");
+                    Logger.Info($"Abort process for OID {SensorState}");
                     return null;
                 }
 
-                var oidSetStatus = SensorSetStatus;
-                Logger.Info($"Setting OID {oidSetStatus} to {buildingImageState}.");
+                Logger.Info($"Setting OID {SensorSetStatus} to {buildingImageState}.");
                 var setParams = new List<Variable>
                 {
-                    new Variable(new ObjectIdentifier(oidSetStatus), new Integer32(buildingImageState))
+                    new Variable(new ObjectIdentifier(SensorSetStatus), new Integer32(buildingImageState))
                 };
 
                 if (Messenger.Set(
@@ -493,7 +486,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp
                         setParams,
                         client.GetTimeout()) == null)
                 {
-                    Logger.Warn($"Failed to set OID {oidSetStatus}");
+                    Logger.Warn($"Failed to set OID {SensorSetStatus}");
                     return null;
                 }
 
@@ -503,23 +496,23 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp
                         VersionCode.V1,
                         new IPEndPoint(IPAddress.Parse(client.GetHost()), client.GetPort()),
                         new OctetString(client.GetCommunity()),
-                        new List<Variable> { new Variable(new ObjectIdentifier(oidSensorState)) },
+                        new List<Variable> { new Variable(new ObjectIdentifier(SensorState)) },
                         client.GetTimeout());
 
                     if (response == null)
                     {
-                        Logger.Warn($"Lost connection while checking OID {oidSensorState}");
+                        Logger.Warn($"Lost connection while checking OID {SensorState}");
                         return null;
                     }
 
                     if (response[0].Data is Integer32 checkInt)
                     {
-                        Logger.Info($"Received value for OID {oidSensorState} during validation: {checkInt.ToInt32()}");
+                        Logger.Info($"Received value for OID {SensorState} during validation: {checkInt.ToInt32()}");
                         valueInt = checkInt;
                     }
                     else
                     {
-                        Logger.Warn($"Unexpected data type for OID {oidSensorState} during validation");
+                        Logger.Warn($"Unexpected data type for OID {SensorState} during validation");
                         return null;
                     }
 
@@ -533,7 +526,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp
                 {
                     return false;
                 }
-                Logger.Info($"Abort process for OID {oidSensorState}");
+                Logger.Info($"Abort process for OID {SensorState}");
                 return null;
             }
             catch (Exception ex)
