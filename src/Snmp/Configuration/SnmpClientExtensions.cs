@@ -16,30 +16,30 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
 
         public static string DetermineManufacturer(this ISnmpClientLextm client, int moduleNumberParameter)
         {
-            var moduleNumber = $"1.3.6.1.4.1.1206.4.2.6.1.3.1.3.{moduleNumberParameter}";
+            var oid = $"1.3.6.1.4.1.1206.4.2.6.1.3.1.3.{moduleNumberParameter}";
             var pdu = client.CreatePdu(PduTypesLextm.Get);
 
-            var variableBindings = pdu.AddVariable(moduleNumber).Get();
+            var variableBindings = pdu.AddVariable(oid).Get();
 
             return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.6.1.3.1.3");
         }
 
         public static string DetermineModel(this ISnmpClientLextm client, int moduleNumberParameter)
         {
-            var moduleNumber = $"1.3.6.1.4.1.1206.4.2.6.1.3.1.4.{moduleNumberParameter}";
+            var oid = $"1.3.6.1.4.1.1206.4.2.6.1.3.1.4.{moduleNumberParameter}";
             var pdu = client.CreatePdu(PduTypesLextm.Get);
 
-            var variableBindings = pdu.AddVariable(moduleNumber).Get();
+            var variableBindings = pdu.AddVariable(oid).Get();
 
             return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.6.1.3.1.4");
         }
 
         public static string DetermineModuleVersion(this ISnmpClientLextm client, int moduleNumberParameter)
         {
-            var moduleNumber = $"1.3.6.1.4.1.1206.4.2.6.1.3.1.5.{moduleNumberParameter}";
+            var oid = $"1.3.6.1.4.1.1206.4.2.6.1.3.1.5.{moduleNumberParameter}";
             var pdu = client.CreatePdu(PduTypesLextm.Get);
 
-            var variableBindings = pdu.AddVariable(moduleNumber).Get();
+            var variableBindings = pdu.AddVariable(oid).Get();
 
             return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.6.1.3.1.5");
         }
