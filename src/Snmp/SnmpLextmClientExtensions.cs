@@ -1025,7 +1025,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp
                     return null;
                 }
 
-                int? sensorTechnologyReturned = (dynamic)value;
+                int? sensorTechnologyReturned = value;
 
                 switch (sensorTechnologyReturned)
                 {
@@ -1062,7 +1062,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp
                     {
                         if (getResult.TryGetValue($"{BuildImageStatus}", out value))
                         {
-                            result = (dynamic)value;
+                            result = value;
 
                             switch (result)
                             {
@@ -1146,14 +1146,14 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp
                     return null;
                 }
 
-                int? sensorTechnologyReturned = (dynamic)value;
+                int? sensorTechnologyReturned = value;
 
                 if (!getResult.TryGetValue($"{BuildImageStatus}", out value))
                 {
                     Logger.Warn($"Failed to retrieve {nameof(BuildImageStatus)} for sensorZoneNumber {sensorZoneNumber}.");
                     return null;
                 }
-                int? buildImageStatusReturned = (dynamic)value;
+                int? buildImageStatusReturned = value;
 
                 if (sensorTechnologyReturned == 3
                     && (buildImageStatusReturned == 2 || buildImageStatusReturned == 9))

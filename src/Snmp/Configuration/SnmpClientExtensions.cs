@@ -11,7 +11,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
 
             var variableBindings = pdu.AddVariable("1.3.6.1.4.1.1206.4.2.4.1.7.0").Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.7.0");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.7.0");
         }
 
         public static string DetermineManufacturer(this ISnmpClientLextm client, int moduleNumberParameter)
@@ -21,7 +21,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
 
             var variableBindings = pdu.AddVariable(oid).Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.6.1.3.1.3");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.6.1.3.1.3");
         }
 
         public static string DetermineModel(this ISnmpClientLextm client, int moduleNumberParameter)
@@ -31,7 +31,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
 
             var variableBindings = pdu.AddVariable(oid).Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.6.1.3.1.4");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.6.1.3.1.4");
         }
 
         public static string DetermineModuleVersion(this ISnmpClientLextm client, int moduleNumberParameter)
@@ -41,7 +41,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
 
             var variableBindings = pdu.AddVariable(oid).Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.6.1.3.1.5");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.6.1.3.1.5");
         }
 
 
@@ -51,7 +51,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
 
             var variableBindings = pdu.AddVariable("1.3.6.1.4.1.1206.4.2.4.1.4.0").Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.4.0");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.4.0");
         }
 
         public static int? MaximumNumberOfHistoricalDataEntriesPerSensorZone(this ISnmpClientLextm client)
@@ -60,7 +60,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
 
             var variableBindings = pdu.AddVariable("1.3.6.1.4.1.1206.4.2.4.1.8.0").Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.8.0");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.8.0");
         }
 
         public static int? DetermineMaximumNumberOfOutputs(this ISnmpClientLextm client)
@@ -69,7 +69,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
 
             var variableBindings = pdu.AddVariable("1.3.6.1.4.1.1206.4.2.4.2.1.0").Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.2.1.0");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.2.1.0");
         }
         public static int? DetermineMaximumNumberOfOutputGroups(this ISnmpClientLextm client)
         {
@@ -77,7 +77,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
 
             var variableBindings = pdu.AddVariable("1.3.6.1.4.1.1206.4.2.4.2.3.0").Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.2.3.0");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.2.3.0");
         }
 
         public static int? DetermineTypeOfOccupancyUsed(this ISnmpClientLextm client)
@@ -86,7 +86,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
 
             var variableBindings = pdu.AddVariable("1.3.6.1.4.1.1206.4.2.4.1.3.0").Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.3.0");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.3.0");
         }
 
         public static int? DetermineAvailabilityOfARealTimeClock(this ISnmpClientLextm client)
@@ -95,7 +95,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
 
             var variableBindings = pdu.AddVariable("1.3.6.1.4.1.1206.4.2.4.1.6.0").Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.6.0");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.6.0");
         }
 
         public static int? DetermineIfRealTimeClockSupportsDaylightSavingTime(this ISnmpClientLextm client)
@@ -104,7 +104,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
 
             var variableBindings = pdu.AddVariable("1.3.6.1.4.1.1206.4.2.6.3.2.0").Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.6.3.2.0");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.6.3.2.0");
         }
 
         public static int? DetermineMaximumNumberOfClasses(this ISnmpClientLextm client, int sensorZoneNumber)
@@ -114,7 +114,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
             var variableBindings = pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.3.3.1.2.{sensorZoneNumber}")
                 .Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.3.3.1.2");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.3.3.1.2");
         }
 
         public static int? DetermineMaximumNumberOfCharactersForLabels(this ISnmpClientLextm client)
@@ -123,7 +123,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
 
             var variableBindings = pdu.AddVariable("1.3.6.1.4.1.1206.4.2.4.1.9.0").Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.9.0");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.9.0");
         }
 
         public static string DetermineOptionalFeatures(this ISnmpClientLextm client)
@@ -132,7 +132,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
 
             var variableBindings = pdu.AddVariable("1.3.6.1.4.1.1206.4.2.4.1.10.0").Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.10.0");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.10.0");
         }
 
 
@@ -143,7 +143,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
             var variableBindings =
                 pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.3.4.1.8.{sensorZoneNumber}").Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.3.4.1.8");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.3.4.1.8");
         }
 
         public static int? GetHistoricalSampleEndTime(this ISnmpClientLextm client, int sensorZoneNumber)
@@ -153,7 +153,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
             var variableBindings =
                 pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.3.4.1.3.{sensorZoneNumber}").Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.3.4.1.3");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.3.4.1.3");
         }
 
         public static string GetZoneOptions(this ISnmpClientLextm client, int sensorZoneNumber)
@@ -163,7 +163,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
             var variableBindings = pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.1.5.1.2.{sensorZoneNumber}")
                 .Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.5.1.2");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.5.1.2");
         }
 
         public static bool? SetZoneOptions(this ISnmpClientLextm client, int sensorZoneNumber,
@@ -181,7 +181,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
             var variableBindings = pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.1.5.1.3.{sensorZoneNumber}")
                 .Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.5.1.3");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.5.1.3");
         }
 
         public static int? GetZoneSamplePeriod(this ISnmpClientLextm client, int sensorZoneNumber)
@@ -191,7 +191,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
             var variableBindings = pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.1.5.1.4.{sensorZoneNumber}")
                 .Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.5.1.4");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.5.1.4");
         }
 
         public static bool? SetZoneSamplePeriod(this ISnmpClientLextm client, int sensorZoneNumber,
@@ -210,7 +210,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
             var variableBindings = pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.1.5.1.5.{sensorZoneNumber}")
                 .Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.5.1.5");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.5.1.5");
         }
 
         public static bool? SetZoneLabel(this ISnmpClientLextm client, int sensorZoneNumber, string sensorZoneLabel)
@@ -228,7 +228,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
             var variableBindings = pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.1.5.1.6.{sensorZoneNumber}")
                 .Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.5.1.6");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.5.1.6");
         }
 
         public static bool? SetZoneBooleanAndZones(this ISnmpClientLextm client, int sensorZoneNumber,
@@ -247,7 +247,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
             var variableBindings = pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.1.5.1.7.{sensorZoneNumber}")
                 .Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.5.1.7");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.5.1.7");
         }
 
         public static bool? SetZoneBooleanOrZones(this ISnmpClientLextm client, int sensorZoneNumber,
@@ -266,7 +266,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
             var variableBindings = pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.1.5.1.8.{sensorZoneNumber}")
                 .Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.5.1.8");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.5.1.8");
         }
 
         public static bool? SetPairedZone(this ISnmpClientLextm client, int sensorZoneNumber,
@@ -285,7 +285,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
             var variableBindings = pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.1.5.1.9.{sensorZoneNumber}")
                 .Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.5.1.9");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.5.1.9");
         }
 
         public static bool? SetPairedZoneOptions(this ISnmpClientLextm client, int sensorZoneNumber,
@@ -304,7 +304,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
             var variableBindings =
                 pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.1.5.1.10.{sensorZoneNumber}").Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.5.1.10");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.5.1.10");
         }
 
         public static bool? SetPairedZoneSpacing(this ISnmpClientLextm client, int sensorZoneNumber,
@@ -323,7 +323,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
             var variableBindings =
                 pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.1.5.1.11.{sensorZoneNumber}").Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.5.1.11");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.5.1.11");
         }
 
         public static bool? SetSpeedCorrectionFactor(this ISnmpClientLextm client, int sensorZoneNumber,
@@ -343,7 +343,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
             var variableBindings =
                 pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.1.5.1.12.{sensorZoneNumber}").Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.5.1.12");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.5.1.12");
         }
 
         public static bool? SetSensorZoneAverageVehicleLength(this ISnmpClientLextm client,
@@ -362,7 +362,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
             var variableBindings =
                 pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.1.5.1.13.{sensorZoneNumber}").Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.5.1.13");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.5.1.13");
         }
 
         public static bool? SetSensorZoneLength(this ISnmpClientLextm client, int sensorZoneNumber,
@@ -382,7 +382,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
                 pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.4.1.1.4.{sensorZoneNumber}")
                     .Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.4.1.1.4");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.4.1.1.4");
         }
 
         public static bool? SetSensorZoneLoopLayout(this ISnmpClientLextm client, int sensorZoneNumber,
@@ -402,7 +402,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
                 pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.4.1.1.1.{sensorZoneNumber}")
                     .Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.4.1.1.1");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.4.1.1.1");
         }
 
         public static bool? SetZoneSensitivityMode(this ISnmpClientLextm client, int sensorZoneNumber,
@@ -422,7 +422,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
                 pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.4.1.1.2.{sensorZoneNumber}")
                     .Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.4.1.1.2");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.4.1.1.2");
         }
 
         public static bool? SetZoneSensitivity(this ISnmpClientLextm client, int sensorZoneNumber,
@@ -442,7 +442,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
                 pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.4.1.1.3.{sensorZoneNumber}")
                     .Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.4.1.1.3");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.4.1.1.3");
         }
 
         public static bool? SetSensorZoneFrequencyRange(this ISnmpClientLextm client, int sensorZoneNumber,
@@ -462,7 +462,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
                 pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.1.12.1.1.{sensorZoneNumber}")
                     .Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.12.1.1");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.12.1.1");
         }
 
         public static bool? SetZoneOutputMode(this ISnmpClientLextm client, int sensorZoneNumber,
@@ -482,7 +482,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
                 pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.1.12.1.2.{sensorZoneNumber}")
                     .Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.12.1.2");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.12.1.2");
         }
 
         public static bool? SetOutputMaxPresenceTime(this ISnmpClientLextm client, int sensorZoneNumber,
@@ -502,7 +502,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
                 pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.1.12.1.3.{sensorZoneNumber}")
                     .Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.12.1.3");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.12.1.3");
         }
 
         public static bool? SetOutputDelayTime(this ISnmpClientLextm client, int sensorZoneNumber,
@@ -522,7 +522,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
                 pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.1.12.1.6.{sensorZoneNumber}")
                     .Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.12.1.6");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.12.1.6");
         }
 
         public static bool? SetOutputExtensionTime(this ISnmpClientLextm client, int sensorZoneNumber,
@@ -542,7 +542,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
                 pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.1.12.1.5.{sensorZoneNumber}")
                     .Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.12.1.5");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.12.1.5");
         }
 
         public static bool? SetOutputDelayEnables(this ISnmpClientLextm client, int sensorZoneNumber,
@@ -562,7 +562,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
                 pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.1.12.1.8.{sensorZoneNumber}")
                     .Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.12.1.8");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.12.1.8");
         }
 
         public static bool? SetOutputExtensionEnables(this ISnmpClientLextm client, int sensorZoneNumber,
@@ -582,7 +582,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
                 pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.1.12.1.4.{sensorZoneNumber}")
                     .Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.12.1.4");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.12.1.4");
         }
 
         public static bool? SetOutputDelayMode(this ISnmpClientLextm client, int sensorZoneNumber,
@@ -602,7 +602,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
                 pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.1.12.1.7.{sensorZoneNumber}")
                     .Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.12.1.7");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.12.1.7");
         }
 
         public static bool? SetOutputExtensionMode(this ISnmpClientLextm client, int sensorZoneNumber,
@@ -622,7 +622,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
                 pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.1.12.1.9.{sensorZoneNumber}")
                     .Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.12.1.9");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.12.1.9");
         }
 
         public static bool? SetZoneOutputSequenced(this ISnmpClientLextm client, int sensorZoneNumber,
@@ -641,7 +641,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
             var variableBindings =
                 pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.1.5.1.15.{sensorZoneNumber}").Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.5.1.15");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.5.1.15");
         }
 
         public static bool? SetNoActivityFaultTime(this ISnmpClientLextm client, int sensorZoneNumber,
@@ -660,7 +660,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
             var variableBindings =
                 pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.1.5.1.16.{sensorZoneNumber}").Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.5.1.16");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.5.1.16");
         }
 
         public static bool? SetMaxPresenceFaultTime(this ISnmpClientLextm client, int sensorZoneNumber,
@@ -679,7 +679,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
             var variableBindings =
                 pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.1.5.1.17.{sensorZoneNumber}").Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.5.1.17");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.5.1.17");
         }
 
         public static bool? SetErraticCountsFaultTime(this ISnmpClientLextm client, int sensorZoneNumber,
@@ -698,7 +698,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
             var variableBindings =
                 pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.1.5.1.18.{sensorZoneNumber}").Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.5.1.18");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.5.1.18");
         }
 
         public static bool? SetErraticCountsThreshold(this ISnmpClientLextm client, int sensorZoneNumber,
@@ -717,7 +717,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
 
             var variableBindings = pdu.AddVariable("1.3.6.1.4.1.1206.4.2.4.1.11.0").Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.11.0");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.1.11.0");
         }
 
         public static bool? SetExternalArmingInputs(this ISnmpClientLextm client,
@@ -734,7 +734,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
             var variableBindings = pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.2.2.1.6.{outputNumber}")
                 .Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.2.2.1.6");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.2.2.1.6");
         }
 
         public static bool? SetOutputArmingMode(this ISnmpClientLextm client, int outputNumber,
@@ -753,7 +753,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
             var variableBindings = pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.2.2.1.2.{outputNumber}")
                 .Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.2.2.1.2");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.2.2.1.2");
         }
 
         public static bool? SetOutputSensorZone(this ISnmpClientLextm client, int outputNumber,
@@ -771,7 +771,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
             var pdu = client.CreatePdu(PduTypesLextm.Get);
             var variableBindings = pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.2.2.1.3.{outputNumber}").Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.2.2.1.3");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.2.2.1.3");
         }
 
         public static bool? SetOutputFailsafeMode(this ISnmpClientLextm client, int outputNumber, int outputFailsafeMode)
@@ -788,7 +788,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
             var variableBindings = pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.2.2.1.5.{outputNumber}")
                 .Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.2.2.1.5");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.2.2.1.5");
         }
 
         public static bool? SetOutputLabel(this ISnmpClientLextm client, int outputNumber, string outputLabel)
@@ -806,7 +806,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
 
             var variableBindings = pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.2.2.1.6.{outputNumber}").Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.2.2.1.6");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.2.2.1.6");
         }
 
         public static bool? SetOutputArmingEnables(this ISnmpClientLextm client, int outputNumber,
@@ -822,7 +822,7 @@ namespace Braroro.Elvovia.TC.Omnia.NtcipM64Adapter.Snmp.Configuration
             var pdu = client.CreatePdu(PduTypesLextm.Get);
             var variableBindings = pdu.AddVariable($"1.3.6.1.4.1.1206.4.2.4.2.2.1.4.{outputNumber}").Get();
 
-            return (dynamic)variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.2.2.1.4");
+            return variableBindings?.GetValueOrDefault("1.3.6.1.4.1.1206.4.2.4.2.2.1.4");
         }
     }
 }
